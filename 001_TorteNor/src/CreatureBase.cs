@@ -1,5 +1,4 @@
 using System;
-using MiroDor.Graphics;
 using Microsoft.Xna.Framework;
 
 namespace TorteNor

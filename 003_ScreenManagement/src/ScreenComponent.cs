@@ -98,6 +98,16 @@ namespace ScreenManagement
             DrawCenteredText(font, text, posX, posY, color, null, noYCentering);
         }
 
+        public void DrawCenteredText(SpriteFont font, string text, Vector2 position, Color color, Color backColor)
+        {
+            DrawCenteredText(font, text, (int)position.X, (int)position.Y, color, backColor, false);
+        }
+
+        public void DrawCenteredText(SpriteFont font, string text, int posX, int posY, Color color, Color backColor)
+        {
+            DrawCenteredText(font, text, posX, posY, color, backColor, false);
+        }
+
         public void DrawCenteredText(SpriteFont font, string text, Vector2 position, Color color, Color? backColor, 
             bool noYCentering)
         {

@@ -12,8 +12,6 @@ using AlroZa.Misc;
 using AlroZa.Screens;
 using AlroZa.Screens.Menus;
 using AlroZa.Sound;
-using MiroDor;
-using MiroDor.Audio;
 using MiroDor.Graphics;
 using MiroDor.Storage;
 using ScreenManagement;

@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using SpriteSheetRuntime;
 using Microsoft.Xna.Framework;
-using MiroDor;
-using TorteNor.Specials;
 
 namespace AlroZa
 {
@@ -43,13 +41,13 @@ namespace AlroZa
             content.Load<Texture2D>("Graphics/Screens/manaBar");
             content.Load<Texture2D>("Graphics/Spritesheets/lightmask_transparent");
             content.Load<Texture2D>("Graphics/Spritesheets/lightStencil");
-            content.Load<Texture2D>("graphics/spritesheets/ground-deco");
-            content.Load<Texture2D>("graphics/spritesheets/ground");
-            content.Load<Texture2D>("graphics/spritesheets/overgrow");
-            content.Load<Texture2D>("graphics/spritesheets/groundpatches");
-            content.Load<SpriteSheet>("graphics/spritesheets/deco/layer0");
-            content.Load<SpriteSheet>("graphics/spritesheets/deco/layer1");
-            content.Load<SpriteSheet>("graphics/spritesheets/deco/layer2");
+            content.Load<Texture2D>("Graphics/Spritesheets/ground-deco");
+            content.Load<Texture2D>("Graphics/Spritesheets/ground");
+            content.Load<Texture2D>("Graphics/Spritesheets/overgrow");
+            content.Load<Texture2D>("Graphics/Spritesheets/groundpatches");
+            content.Load<SpriteSheet>("Graphics/Spritesheets/deco/layer0");
+            content.Load<SpriteSheet>("Graphics/Spritesheets/deco/layer1");
+            content.Load<SpriteSheet>("Graphics/Spritesheets/deco/layer2");
             content.Load<Effect>("Shader/SpriteFlash");
             content.Load<Effect>("Shader/combinedShader");
         }

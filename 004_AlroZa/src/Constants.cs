@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using TorteNor;
-using TorteNor.Items;
-using TorteNor.Items.Weapons;
 using Microsoft.Xna.Framework.Audio;
-using TorteNor.Space;
 using AlroZa.Loader;
 using AlroZa.Creatures;
 

@@ -123,7 +123,7 @@ namespace AlroZa
             {
                 foreach (Hero player in ActiveHeroes)
                 {
-                    if (player.State != CreatureState.STATE_DEAD)
+                    if (player.State != CreatureState.Dead)
                         return false;
                 }
                 return true;
@@ -143,7 +143,7 @@ namespace AlroZa
             bool livingPlayerFound = false;
             foreach (Hero player in ActiveHeroes)
             {
-                if (player.State != CreatureState.STATE_DEAD)
+                if (player.State != CreatureState.Dead)
                 {
                     livingPlayerFound = true;
                 }
@@ -157,7 +157,7 @@ namespace AlroZa
             
             foreach (Hero player in ActiveHeroes)
             {
-                if (player.State == CreatureState.STATE_DEAD)
+                if (player.State == CreatureState.Dead)
                 {
                     player.Revive();
                     player.TakePowerUp(Loader.PowerUpLoader.GetPowerUpByName("Shield", 1, "",""), true);
@@ -184,7 +184,7 @@ namespace AlroZa
         {
             foreach (Hero player in ActiveHeroes)
             {
-                if (player.State != CreatureState.STATE_DEAD)
+                if (player.State != CreatureState.Dead)
                     player.ScoreCounter.AddKill(killedCreatured);
             }            
         }

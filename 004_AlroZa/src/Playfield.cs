@@ -5,7 +5,6 @@ using AlroZa.ScreenComponents;
 using MiroDor;
 using Microsoft.Xna.Framework;
 using TorteNor;
-using ScreenManagement.EventArguments;
 using AlroZa.Generators;
 using ScreenManagement;
 
@@ -103,7 +102,7 @@ namespace AlroZa
             // ParticleGeneratorCollection is cleared and must be assigned again before use.
             if (CreatureManager == null) CreatureManager = new CreatureManager(CreaturePool);
             CreatureManager.Reset();
-            if (ProjectileManager == null) ProjectileManager = new GameObjectManager<Projectile>(ProjectilePool, @"Graphics/Spritesheets/Projectiles");
+            if (ProjectileManager == null) ProjectileManager = new GameObjectManager<Projectile>(ProjectilePool, @"Graphics/Spritesheets/projectiles");
             ProjectileManager.Reset();
             if (PowerUpManager == null) PowerUpManager = new GenericGameObjectManager(@"Graphics/Spritesheets/gameObjects");
             PowerUpManager.Reset();
@@ -269,25 +268,25 @@ namespace AlroZa
             // point on that edge, and any other value returns (0, 0).
             switch (location)
             {
-                case PlayfieldLocation.Border:
+                case PlayfieldLocation.AnyBorder:
                     return GetRandomBorderPosition();
                 case PlayfieldLocation.Center:
                     return GetRandomPosition(CenterMargin, CenterMargin);
                 case PlayfieldLocation.Frame:
                     return GetRandomFramePosition(200, 200);
-                case PlayfieldLocation.North:
+                case PlayfieldLocation.BorderTop:
                     posX = BpRandom.GetRandomInteger(0, Width);
                     posY = 0;
                     break;
-                case PlayfieldLocation.South:
+                case PlayfieldLocation.BorderBottom:
                     posX = BpRandom.GetRandomInteger(0, Width);
                     posY = Height;
                     break;
-                case PlayfieldLocation.West:
+                case PlayfieldLocation.BorderLeft:
                     posX = 0;
                     posY = BpRandom.GetRandomInteger(0, Height);
                     break;
-                case PlayfieldLocation.East:
+                case PlayfieldLocation.BorderRight:
                     posX = Width;
                     posY = BpRandom.GetRandomInteger(0, Height);
                     break;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MiroDor.Content;
 using Microsoft.Xna.Framework.Content;
 
 namespace TorteNor.WaveControl

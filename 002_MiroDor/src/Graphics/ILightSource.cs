@@ -1,4 +1,3 @@
-using MiroDor.Graphics;
 
 using Microsoft.Xna.Framework;
 

@@ -1,7 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using MiroDor.Animation.Profile;
-using MiroDor.Animation.Parameter;
 using System.Collections.Generic;
 
 namespace AlroZa.Creatures

@@ -479,7 +479,9 @@ namespace AlroZa.Creatures
             if (this.state_ == CreatureState.Dying)
             {
                 // A dying creature gets no updates here at all: no controller, regeneration,
-                // movement or flash.
+                // movement or flash. There is no dying animation, so it ends Dead and switched off.
+                this.state_ = CreatureState.Dead;
+                this.active_ = false;
                 return;
             }
 
@@ -551,7 +553,7 @@ namespace AlroZa.Creatures
             }
 
             // escaped?
-            if (this.state_ == CreatureState.Escaped || this.state_ == CreatureState.Despawning)
+            if (this.state_ == CreatureState.Escaped || this.state_ == CreatureState.Escaped)
             {
                 // An escaped or despawning creature is switched off and marked Dying in the same
                 // frame. Base.Update is skipped from now on, and later updates return at the top.
@@ -586,7 +588,7 @@ namespace AlroZa.Creatures
             if (this.TargetMovementVector == Vector2.Zero && this.State != CreatureState.Attacking)
             {
                 // we don't do anything...
-                this.state_ = CreatureState.Standing;
+                this.state_ = CreatureState.Idle;
                 // With no target direction the creature stands, unless it is attacking. An attack
                 // with no target direction falls through the next check and leaves position and
                 // state untouched.
@@ -797,7 +799,7 @@ namespace AlroZa.Creatures
                 // after a while the player can move again
                 this.Animation.CallbackFunction = delegate(Animation a)
                     {
-                        this.state_ = CreatureState.Standing;
+                        this.state_ = CreatureState.Idle;
                     };
 
                 this.PlaySound(this.SoundSet + "-special", position_);
@@ -814,7 +816,7 @@ namespace AlroZa.Creatures
         {
             // Casting needs a movement or standing state and at least 80 % of MaxMana, the same
             // threshold used by the ready flag.
-            return (this.state_ == CreatureState.Walking || this.state_ == CreatureState.Standing || this.state_ == CreatureState.Flying) && this.Attributes.Mana >= (this.Attributes.MaxMana * 0.8f);
+            return (this.state_ == CreatureState.Walking || this.state_ == CreatureState.Idle || this.state_ == CreatureState.Flying) && this.Attributes.Mana >= (this.Attributes.MaxMana * 0.8f);
         }
 
         /// <summary>
@@ -940,7 +942,7 @@ namespace AlroZa.Creatures
 
                 this.Animation.CallbackFunction = delegate(Animation a)
                 {
-                    this.state_ = CreatureState.Standing;
+                    this.state_ = CreatureState.Idle;
                 };
 
                 // now we do the attack pose...
@@ -993,7 +995,7 @@ namespace AlroZa.Creatures
             // after the animation the player may start moving again
             this.Animation.CallbackFunction = delegate(Animation a)
                 {
-                    this.state_ = CreatureState.Standing;
+                    this.state_ = CreatureState.Idle;
                 };
 
             // we are attacking...
@@ -1220,7 +1222,7 @@ namespace AlroZa.Creatures
             {
                 // Without a spawn animation the creature is immediately Standing. isBlocking_
                 // keeps the true value set by the constructor.
-                this.state_ = CreatureState.Standing;
+                this.state_ = CreatureState.Idle;
             }
 
             this.SetupAnimation();
@@ -1296,7 +1298,7 @@ namespace AlroZa.Creatures
 
             // The animation is re-cloned only when its Id differs. SetupAnimation runs every
             // update, and re-cloning each time would restart the animation and drop its callbacks.
-            if (this.State == CreatureState.Standing && this.Animation.Id != this.AnimationProfile.IdleAnimation)
+            if (this.State == CreatureState.Idle && this.Animation.Id != this.AnimationProfile.IdleAnimation)
             {
                 this.Animation.CloneFrom(AnimationLoader.GetAnimationModel(this.AnimationProfile.IdleAnimation));
             }
@@ -1331,7 +1333,7 @@ namespace AlroZa.Creatures
                 this.Animation.CloneFrom(AnimationLoader.GetAnimationModel(this.AnimationProfile.SpawnAnimation));
                 this.Animation.CallbackFunction = delegate(Animation a)
                     {
-                        state_ = CreatureState.Standing;
+                        state_ = CreatureState.Idle;
                         // This is the only place that re-enables blocking after Spawn cleared it.
                         // If the spawn animation never completes, the creature stays non-blocking.
                         this.isBlocking_ = true;

@@ -72,13 +72,13 @@ namespace AlroZa.Creatures
         {
             for (int i = 0; i < 5; i++)
             {
-                Creature undead = Playfield.CreatureManager.CreateCreature(GetRandomUndeadId(), Team.Undead, 1, 1f, numberOfPlayers_, Playfield.GetRandomBorderPosition());
+                Creature undead = Playfield.CreatureManager.CreateCreature(GetRandomUndeadId(), Team.Zombies, 1, 1f, numberOfPlayers_, Playfield.GetRandomBorderPosition());
 
                 // A failed creation ends the rest of the wave.
                 if (undead == null)
                     return;
 
-                undead.SetTargets(CreatureManager.TeamMembers[Team.Heros]);
+                undead.SetTargets(CreatureManager.TeamMembers[Team.Heroes]);
             }
         }
 

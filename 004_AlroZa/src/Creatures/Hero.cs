@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using AlroZa.SpriteClasses;
 using TorteNor;
 using MiroDor.Graphics;
 using AlroZa.Creatures.Specials;
@@ -126,7 +125,7 @@ namespace AlroZa.Creatures
             List<PowerUp> toRemove = new List<PowerUp>();
             // Only non-Normal power-ups expire. They are gathered first so that removing them from
             // powerUps_ inside the loop doesn't break the enumeration.
-            foreach (PowerUp powerUp in powerUps_.FindAll(p => p.Type != PowerUpType.Normal))
+            foreach (PowerUp powerUp in powerUps_.FindAll(p => p.Type != PowerUpType.Upgrade))
             {
                 toRemove.Add(powerUp);
             }
@@ -192,7 +191,7 @@ namespace AlroZa.Creatures
             foreach (PowerUp powerUp in powerUps_)
             {
                 // Check where the powerup takes effect
-                if (powerUp.Target == PowerUpTarget.Player || powerUp.Target == PowerUpTarget.Weapon_Player)
+                if (powerUp.Target == PowerUpTarget.Character || powerUp.Target == PowerUpTarget.Both)
                 {
                     // add up the attributes from powerups to current stats
                     if (powerUp.Modifier == Modifier.Add)
@@ -211,7 +210,7 @@ namespace AlroZa.Creatures
                 }
 
                 // Check if it has any so called aspects
-                if (powerUp.Target == PowerUpTarget.Special_Player || powerUp.Target == PowerUpTarget.Weapon_Player)
+                if (powerUp.Target == PowerUpTarget.Weapon || powerUp.Target == PowerUpTarget.Both)
                 {
                     EquippedWeapon.InvokePowerUp(powerUp);
                 }
@@ -317,7 +316,7 @@ namespace AlroZa.Creatures
             // Revives at 30% of MaxLife, truncated; MaxLife 250 gives 75. ScoreCounter must be
             // set.
             Attributes.Life = (int)(Attributes.MaxLife * 0.3f);
-            state_ = CreatureState.Active;
+            state_ = CreatureState.Idle;
             Manager.AddHero(this);
             ScoreCounter.HeroRevived();
             // Let all the Loot come to the player who was revived, thats nice!
@@ -328,7 +327,7 @@ namespace AlroZa.Creatures
         {
             base.SetupAnimation();
 
-            if (State == CreatureState.Firing)
+            if (State == CreatureState.Attacking)
             {
                 Vector2 v = TargetMovementVector;
                 // Normalizing a zero vector gives NaN. The checks below ignore s in that case.
@@ -387,7 +386,7 @@ namespace AlroZa.Creatures
         {
             bool success = true;
 
-            if (powerUpSignature.Type == PowerUpType.Normal)
+            if (powerUpSignature.Type == PowerUpType.Upgrade)
             {
                 // we search for the current level of that powerup
                 // so we can load the next level
@@ -435,7 +434,7 @@ namespace AlroZa.Creatures
                 // This replaces any booster held but not yet activated.
                 CurrentBooster = PowerUpLoader.GetPowerUpByName(powerUpSignature.Name, 1, Class.ToString(), EquippedWeapon.Name);
             }
-            else if (powerUpSignature.Type == PowerUpType.Instant || powerUpSignature.Type == PowerUpType.RandomBomb)
+            else if (powerUpSignature.Type == PowerUpType.Consumable || powerUpSignature.Type == PowerUpType.AutoBooster)
             {
                 // load the powerup
                 PowerUp powerUp = PowerUpLoader.GetPowerUpByName(powerUpSignature.Name, 1, Class.ToString(), EquippedWeapon.Name);

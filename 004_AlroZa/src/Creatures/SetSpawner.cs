@@ -70,12 +70,12 @@ namespace AlroZa.Creatures
 
         private void SpawnCreature()
         {
-            Creature creature = CreatureManager.CreateCreature(GetRandomUndeadId(), Team.Undead, 1, 1.0f, numberOfPlayers_, Playfield.GetRandomBorderPosition());
+            Creature creature = CreatureManager.CreateCreature(GetRandomUndeadId(), Team.Zombies, 1, 1.0f, numberOfPlayers_, Playfield.GetRandomBorderPosition());
             // CreateCreature may return null. The spawn is then skipped, but Update still resets
             // the timer.
             if (creature == null) return;
 
-            creature.SetTargets(CreatureManager.TeamMembers[Team.Human]);
+            creature.SetTargets(CreatureManager.TeamMembers[Team.Heroes]);
         }
 
         public void TriggerSpawn()

@@ -91,10 +91,10 @@ namespace AlroZa.Creatures
             //Reset piercing
             ProjectilePiercing = powerUp.WeaponPiercing;
 
-            // Piercing above is taken from every power-up, but only Modifier.None adds stats.
+            // Piercing above is taken from every power-up, but only Modifier.Add adds stats.
             // Directions, ProjectileCount and DamageLevel are bytes and wrap past 255, so 250 + 10
             // gives 4.
-            if (powerUp.Modifier == Modifier.None)
+            if (powerUp.Modifier == Modifier.Add)
             {
                 DamageSphere.Damage += powerUp.WeaponDamage;
                 if (powerUp.WeaponDamage > 0)

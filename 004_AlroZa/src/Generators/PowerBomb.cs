@@ -1,14 +1,10 @@
 using System;
 using TorteNor;
-using TorteNor.Space;
-using TorteNor.Items.Weapons;
 using AlroZa.Creatures;
 using AlroZa.ScreenComponents;
 using Microsoft.Xna.Framework;
 using AlroZa.Creatures.Specials;
-using AlroZa.Creatures.Enemies;
 using Microsoft.Xna.Framework.Audio;
-using MiroDor;
 
 namespace AlroZa.Generators
 {

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework;
 
 using AlroZa.ScreenComponents;
 using AlroZa.Loader;
-using MiroDor;
 #endregion
 
 namespace AlroZa.Generators

@@ -4,7 +4,6 @@ using System.Linq;
 using TorteNor;
 using AlroZa.ScreenComponents;
 using AlroZa.Loader;
-using MiroDor;
 using Microsoft.Xna.Framework;
 
 namespace AlroZa.Generators

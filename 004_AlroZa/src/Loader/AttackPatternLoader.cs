@@ -4,19 +4,13 @@ using System.Collections.Generic;
 using System.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using MiroDor.Graphics;
 using TorteNor;
 
-using AlroZa.Graphics;
-using AlroZa.Objects;
-using AlroZa.Objects.Background;
 using AlroZa.Loader;
 using AlroZa.Creatures;
-using AlroZa.Items;
 
 
 namespace AlroZa.Loader

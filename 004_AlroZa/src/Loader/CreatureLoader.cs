@@ -97,7 +97,7 @@ namespace AlroZa.Loader
 
             // The id must match a loaded creature. Otherwise creature is still null here and this
             // line throws a NullReferenceException.
-            creature.Team = TorteNor.Team.Player;
+            creature.Team = TorteNor.Team.Heroes;
 
             return creature;
         }
@@ -154,7 +154,7 @@ namespace AlroZa.Loader
 
             // Every loaded creature starts Neutral. GetCreatureAsPlayer switches its Hero to
             // Player.
-            creature.Team = TorteNor.Team.Neutral;
+            creature.Team = TorteNor.Team.None;
 
             creatures.Add(creature);
         }

@@ -92,19 +92,19 @@ namespace AlroZa.Loader
                 switch (reader.GetAttribute("damageAttenuation"))
                 {
                     case "none":
-                        damageSphere.DamageAttenuation = AttenuationType.NONE;
+                        damageSphere.DamageAttenuation = AttenuationType.None;
                         break;
                     case "squareRoot":
-                        damageSphere.DamageAttenuation = AttenuationType.SQUAREROOT;
+                        damageSphere.DamageAttenuation = AttenuationType.SquareRoot;
                         break;
                     case "linear":
-                        damageSphere.DamageAttenuation = AttenuationType.LINEAR;
+                        damageSphere.DamageAttenuation = AttenuationType.Linear;
                         break;
                     case "squared":
-                        damageSphere.DamageAttenuation = AttenuationType.SQUARED;
+                        damageSphere.DamageAttenuation = AttenuationType.Squared;
                         break;
                     case "cubic":
-                        damageSphere.DamageAttenuation = AttenuationType.CUBIC;
+                        damageSphere.DamageAttenuation = AttenuationType.Cubic;
                         break;
                 }
                 damageSphere.Id = Int16.Parse(reader.GetAttribute("id"));

@@ -372,10 +372,10 @@ namespace AlroZa.Loader
             r = float.Parse(s[0], CultureInfo.InvariantCulture.NumberFormat);
             g = float.Parse(s[1], CultureInfo.InvariantCulture.NumberFormat);
             b = float.Parse(s[2], CultureInfo.InvariantCulture.NumberFormat);
-            powerUp.Color = new Vector3(r, g, b);
+            ((ILightSource)powerUp).Color = new Vector3(r, g, b);
             // The light starts at radius 0, with the intensity attribute as its maximum radius.
-            powerUp.MaxRadius = Int32.Parse(reader.GetAttribute("intensity"));
-            powerUp.Radius = 0;
+            ((ILightSource)powerUp).MaxRadius = Int32.Parse(reader.GetAttribute("intensity"));
+            ((ILightSource)powerUp).Radius = 0;
             powerUp.LifeTime = 10000;
 
             //Sound

@@ -70,13 +70,13 @@ namespace AlroZa.Loader
                     // lightColor takes three comma-separated floats with '.' decimals, e.g.
                     // "1.0,0.5,0.2". lightIntensity is then required and is stored as Radius.
                     string[] lightColor = reader.GetAttribute("lightColor").Split(',');
-                    projectile.Color = new Microsoft.Xna.Framework.Vector3(
+                    ((ILightSource)projectile).Color = new Microsoft.Xna.Framework.Vector3(
                         float.Parse(lightColor[0], System.Globalization.CultureInfo.InvariantCulture.NumberFormat),
                         float.Parse(lightColor[1], System.Globalization.CultureInfo.InvariantCulture.NumberFormat),
                         float.Parse(lightColor[2], System.Globalization.CultureInfo.InvariantCulture.NumberFormat));
                     
-                    projectile.Radius = int.Parse(reader.GetAttribute("lightIntensity"));
-                    projectile.Intensity = 1.0f;
+                    ((ILightSource)projectile).Radius = int.Parse(reader.GetAttribute("lightIntensity"));
+                    ((ILightSource)projectile).Intensity = 1.0f;
                 }
 
                 // LifeTime

@@ -1,4 +1,3 @@
-using MiroDor;
 
 namespace AlroZa.Misc
 {

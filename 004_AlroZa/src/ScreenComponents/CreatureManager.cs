@@ -47,7 +47,7 @@ namespace AlroZa.ScreenComponents
         }
 
         /// <summary>
-        /// Both team lists are recreated so that lookups by Team.Good or Team.Evil find a list
+        /// Both team lists are recreated so that lookups by Team.Heroes or Team.Zombies find a list
         /// after a reset.
         /// </summary>
         public void Reset()
@@ -58,8 +58,8 @@ namespace AlroZa.ScreenComponents
             currentBoss_ = null;
 
             teamMembers_.Clear();
-            teamMembers_.Add(Team.Good, new List<CreatureBase>());
-            teamMembers_.Add(Team.Evil, new List<CreatureBase>());
+            teamMembers_.Add(Team.Heroes, new List<CreatureBase>());
+            teamMembers_.Add(Team.Zombies, new List<CreatureBase>());
         }
 
         protected override void Load()
@@ -179,7 +179,7 @@ namespace AlroZa.ScreenComponents
             flashEffect_.Parameters["Percentage"].SetValue((float)c.FlashPercentage);
             spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, flashEffect_);
 
-            if (c.Team == Team.Good)
+            if (c.Team == Team.Heroes)
             {
                 // Drawn before the creature so the circle sits underneath it.
                 DrawPlayerCircle(c, spriteBatch);
@@ -334,12 +334,12 @@ namespace AlroZa.ScreenComponents
             c.BoundingBox = toClone.BoundingBox;
 
             c.Controller = new DirectMeleeController(c);
-            c.Controller.TargetSelector = new NearestTargetSelector(teamMembers_[Team.Good]);
+            c.Controller.TargetSelector = new NearestTargetSelector(teamMembers_[Team.Heroes]);
             c.EquippedWeapon = new Weapon();
             c.EquippedWeapon.DamageSphere = new DamageSphere();
 
             c.Manager = this;
-            c.Team = Team.Evil;
+            c.Team = Team.Zombies;
 
             c.ColorTint = toClone.ColorTint;
 
@@ -374,9 +374,9 @@ namespace AlroZa.ScreenComponents
 
             c.SetController(c.DefaultControllerType);
 
-            c.Color = toClone.Color;
-            c.Radius = toClone.Radius;
-            c.MaxRadius = toClone.MaxRadius;
+            ((ILightSource)c).Color = ((ILightSource)toClone).Color;
+            ((ILightSource)c).Radius = ((ILightSource)toClone).Radius;
+            ((ILightSource)c).MaxRadius = ((ILightSource)toClone).MaxRadius;
            
             return c;
         }
@@ -387,7 +387,7 @@ namespace AlroZa.ScreenComponents
         public void AddHero(Hero hero)
         {
             hero.Manager = this;
-            hero.Team = Team.Good;
+            hero.Team = Team.Heroes;
             hero.Active = true;
 
             creatures_.Add(hero);

@@ -41,7 +41,7 @@ namespace AlroZa.ScreenComponents
                     x += width + 100;
                 }
 
-                Creature c = Playfield.CreatureManager.CreateCreature(CreatureLoader.CreatureCollection[i].Id, Team.Neutral, 1, 1, 1, new Vector2(x + 100, 150 + heightDifference * row));
+                Creature c = Playfield.CreatureManager.CreateCreature(CreatureLoader.CreatureCollection[i].Id, Team.None, 1, 1, 1, new Vector2(x + 100, 150 + heightDifference * row));
                 c.Display = true;      
             }
         }

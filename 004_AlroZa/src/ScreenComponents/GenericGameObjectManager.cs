@@ -7,7 +7,6 @@ using TorteNor;
 using ScreenManagement;
 using AlroZa.Generators;
 using SpriteSheetRuntime;
-using MiroDor.Noise;
 
 
 namespace AlroZa.ScreenComponents

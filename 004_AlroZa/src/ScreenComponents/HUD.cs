@@ -77,7 +77,7 @@ namespace AlroZa.ScreenComponents
       // width.
       manaLine_ = TextureGenerator.CreateBorderedPanelTexture( Parent.ScreenManager.GraphicsDevice, 3, 3, c, c * 0.25f );
 
-      buttonX_ = Parent.ContentManager.Load<Texture2D>( "Graphics/Buttons/xboxcontrollerbuttonX" );
+      buttonX_ = Parent.ContentManager.Load<Texture2D>( "Graphics/Buttons/xboxControllerButtonX" );
 
       smallScoreFont_ = Parent.ContentManager.Load<SpriteFont>( "Fonts/nightshade12" );
       scoreFont_ = Parent.ContentManager.Load<SpriteFont>( "Fonts/nightshade15" );

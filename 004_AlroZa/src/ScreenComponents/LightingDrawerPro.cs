@@ -1,7 +1,9 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
+using MiroDor.Graphics;
 using ScreenManagement;
+using TorteNor;
 
 namespace AlroZa.ScreenComponents {
 	internal class LightingDrawerPro : ScreenComponent {
@@ -70,9 +72,42 @@ namespace AlroZa.ScreenComponents {
 			decreaseStencilVal.ReferenceStencil = 1;
 			decreaseStencilVal.DepthBufferEnable = false; 
 
+			// The light map is playfield-sized, so world positions need no transform.
+			spriteBatch.Begin ( SpriteSortMode.Deferred, BlendState.Additive );
+			foreach ( CreatureBase creature in Playfield.CreatureManager.Creatures ) {
+				DrawLight ( spriteBatch, creature );
+			}
+			foreach ( Projectile projectile in Playfield.ProjectilePool.Objects ) {
+				if ( projectile.Active ) {
+					DrawLight ( spriteBatch, projectile );
+				}
+			}
+			foreach ( GameObject powerUp in Playfield.PowerUpManager.ActiveGameObjects ) {
+				DrawLight ( spriteBatch, powerUp );
+			}
+			foreach ( GameObject gameObject in Playfield.GameObjectManager.ActiveGameObjects ) {
+				DrawLight ( spriteBatch, gameObject );
+			}
+			spriteBatch.End ( );
+
 			// Restores the default so later draws do not blend additively.
 			device.BlendState = BlendState.Opaque;
 		}//Draw
+
+		/// <summary>
+		/// Draws one light: the stencil centred on the object, scaled to twice its radius and
+		/// tinted by its colour times its intensity. The light members are explicit, hence the cast.
+		/// </summary>
+		private void DrawLight ( SpriteBatch spriteBatch, GameObject gameObject ) {
+			ILightSource light = (ILightSource)gameObject;
+			if ( light.Radius <= 0 ) {
+				return;
+			}
+			Vector2 origin = new Vector2 ( lightStencil_.Width / 2f, lightStencil_.Height / 2f );
+			float scale = 2f * light.Radius / lightStencil_.Width;
+			spriteBatch.Draw ( lightStencil_, gameObject.Position, null, new Color ( light.Color * light.Intensity ),
+				0f, origin, scale, SpriteEffects.None, 0f );
+		}//DrawLight
 
 		#endregion
 

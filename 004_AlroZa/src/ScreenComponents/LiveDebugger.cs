@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ScreenManagement;
-using MiroDor;
 using MiroDor.Graphics;
 using AlroZa.Creatures;
 

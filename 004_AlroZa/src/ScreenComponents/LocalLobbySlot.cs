@@ -5,20 +5,11 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using TorteNor;
-using TorteNor.Tile;
-using MiroDor;
 using MiroDor.Graphics;
-using MiroDor.Animation;
-using MiroDor.Animation.Profile;
-using MiroDor.Animation.Parameter;
 using ScreenManagement;
-using TorteNor.Weapon;
 using AlroZa.Creatures;
 using AlroZa.Screens;
-using AlroZa.GameItems;
-using AlroZa.Services;
 using ScreenManagement.Services;
 
 namespace AlroZa.ScreenComponents
@@ -140,9 +131,9 @@ namespace AlroZa.ScreenComponents
             leftArrow_ = content.Load<Texture2D>(@"Graphics/Screens/leftarrow");
             rightArrow_ = content.Load<Texture2D>(@"Graphics/Screens/rightarrow");
 
-            font_ = content.Load<SpriteFont>(@"Fonts/Nightshade15");
-            bigFont_ = content.Load<SpriteFont>(@"Fonts/Nightshade22");
-            hugeFont_ = content.Load<SpriteFont>(@"Fonts/Nightshade28");
+            font_ = content.Load<SpriteFont>(@"Fonts/nightshade15");
+            bigFont_ = content.Load<SpriteFont>(@"Fonts/nightshade22");
+            hugeFont_ = content.Load<SpriteFont>(@"Fonts/nightshade28");
             flashEffect_ = content.Load<Effect>("Shader/SelectionFlashToGrey");
             // Arrow textures are strips of three equal frames, so each rectangle is one frame
             // wide. Each sits 110 px left or right of the figure center, shifted by half a frame
@@ -397,7 +388,7 @@ namespace AlroZa.ScreenComponents
 
         public void PreviousClass()
         {
-            if (selectedClass_ != CharacterClass.Bowmaster)
+            if (selectedClass_ != CharacterClass.Gunner)
             {
                 effectValue_ = 0.75f;
                 if (!(readying_ || ready_))
@@ -493,7 +484,7 @@ namespace AlroZa.ScreenComponents
 
             // Arrow visibility follows the class bounds: there is no left arrow on the first class
             // and no right arrow on the last.
-            if (selectedClass_ == CharacterClass.Bowmaster)
+            if (selectedClass_ == CharacterClass.Gunner)
             {
                 arrowStatus_ = ArrowStatus.ShowingRight;
             }

@@ -105,7 +105,7 @@ namespace AlroZa.ScreenComponents
             {
                 topLeftY += 40;
             }
-            TextDrawing.DrawCenteredText(spriteBatch, titleFont_, title, new Vector2(Constants.ScreenWidth / 2, TopLeft.Y + 75), Color.White, Color.Black);
+            TextDrawing.DrawCenteredText(spriteBatch, titleFont_, title, new Vector2(Constants.ViewportWidth / 2, TopLeft.Y + 75), Color.White, Color.Black);
             foreach (PowerUp p in puSet.Keys)
             {
                 // The icon shows the power-up's current animation frame, which Update advances.

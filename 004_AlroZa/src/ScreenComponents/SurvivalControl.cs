@@ -8,7 +8,6 @@ using MiroDor;
 using ScreenManagement.Services;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Sound = ScreenManagement.Services.ISoundMaster;
 
 namespace AlroZa.ScreenComponents
 {
@@ -54,7 +53,7 @@ namespace AlroZa.ScreenComponents
 
         public override void Draw()
         {
-            if (mode_ == Mode.MissionFinished)
+            if (mode_ == Mode.Finished)
                 return;
 
             var sb = Parent.ScreenManager.SpriteBatch;
@@ -147,7 +146,7 @@ namespace AlroZa.ScreenComponents
             waveToPlay_ = (currentWave_ * 2) % WavePattern.Waves.Count();
             waveToPlay_ = BpRandom.FlipCoin() ? waveToPlay_ : (waveToPlay_ + 1);
 
-            var soundMaster = Parent.ScreenManager.Game.Services.GetService(typeof(Sound)) as Sound;
+            var soundMaster = Parent.ScreenManager.Game.Services.GetService(typeof(ISoundMaster)) as ISoundMaster;
 
             // Nothing shown resets showedSurvive_, so the banner and start sound appear only at
             // the first wave this control starts.

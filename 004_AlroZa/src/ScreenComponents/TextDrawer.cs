@@ -5,9 +5,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using TorteNor;
-using TorteNor.Weapons;
 using AlroZa.Loader;
-using MiroDor;
 
 namespace AlroZa.ScreenComponents
 {

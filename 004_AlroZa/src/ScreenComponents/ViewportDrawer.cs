@@ -162,7 +162,7 @@ namespace AlroZa.ScreenComponents
 
             foreach (Creature actor in actors_)
             {
-                if (actor.State != CreatureState.IsMarkedForDeath)
+                if (actor.State != CreatureState.Dead)
                 {
                     currentCenterPosition += actor.Position;
 

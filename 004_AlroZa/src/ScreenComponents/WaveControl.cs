@@ -59,9 +59,9 @@ namespace AlroZa.ScreenComponents
 
         protected virtual bool IsCurrentWaveCleared()
         {
-            // True when no member of Team.Creatures is left. A wave counts as cleared only if
+            // True when no member of Team.Zombies is left. A wave counts as cleared only if
             // spawning has also finished, so an empty field between spawns does not end it.
-            bool enemiesLeft = CollisionDetection.CountTeamMembers(Playfield.CreatureManager.Creatures, Team.Creatures) == 0;
+            bool enemiesLeft = CollisionDetection.CountTeamMembers(Playfield.CreatureManager.Creatures, Team.Zombies) == 0;
 
             if (enemiesLeft && WaveController.FinishedSpawning)
             {
@@ -322,7 +322,7 @@ namespace AlroZa.ScreenComponents
             // earned.
             foreach (Hero h in PlayerState.ActiveHeroes)
             {
-                if (h.State != CreatureState.IsMarkedForDeath)
+                if (h.State != CreatureState.Dead)
                 {
                     h.ScoreCounter.AddScore(timeBonus_);
                 }

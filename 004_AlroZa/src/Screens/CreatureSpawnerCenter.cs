@@ -130,13 +130,13 @@ namespace AlroZa.Screens
                 int id = availableCreatures_[selectedIndex_].Id;
 
                 Creature person = Playfield.CreatureManager.CreateCreature(id,
-                    Team.Creatures, 1, 1.0f, 1.0f, Playfield.GetRandomPosition(location_));
+                    Team.Zombies, 1, 1.0f, 1.0f, Playfield.GetRandomPosition(location_));
 
                 // Stops at the first failed creation, so fewer than amount_ creatures may appear.
                 if (person == null)
                     break;
 
-                person.SetTargets(Playfield.CreatureManager.TeamMembers[Team.Players]);
+                person.SetTargets(Playfield.CreatureManager.TeamMembers[Team.Heroes]);
             }
         }
 

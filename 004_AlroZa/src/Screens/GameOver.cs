@@ -9,14 +9,10 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ScreenManagement;
 using ScreenManagement.Services;
-using Bp2DGameEngine.GameElements;
-using MiroDor;
 using MiroDor.Graphics;
 using TorteNor;
-using TorteNor.Sounds;
 using AlroZa.Creatures;
 using AlroZa.Misc;
-using TorteNor.Weapons;
 using AlroZa.Screens.Menus;
 
 namespace AlroZa.Screens

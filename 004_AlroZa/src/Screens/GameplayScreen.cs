@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using TorteNor;
 using ScreenManagement.Services;
 using AlroZa.Sound;
-using AlroZa.Storage;
 using AlroZa.ScreenComponents;
 using AlroZa.ScreenComponents.PlayfieldDrawing;
 using ScreenManagement;
@@ -41,7 +40,7 @@ namespace AlroZa.Screens
         RenderTarget2D playfieldRenderTarget_;
         RenderTarget2D lightMap_;
         RenderTarget2D finalImage_;
-        private LightingDrawer lightmapDrawer_;
+        private LightingDrawerPro lightmapDrawer_;
         IParticleMultiSystem particleMultiSystem_;
         WaveControlBase WaveControl;
         Effect combinedShader_;
@@ -130,7 +129,7 @@ namespace AlroZa.Screens
                     false, ScreenManager.GraphicsDevice.PresentationParameters.BackBufferFormat,
                     DepthFormat.Depth24);
 
-            combinedShader_ = ContentManager.Load<Effect>("shader/combinedShader");
+            combinedShader_ = ContentManager.Load<Effect>("Shader/combinedShader");
 
             // Runs once here. Update runs it again with wave 0 when hackFrames_ reaches zero.
             SetupGame(0);
@@ -186,7 +185,7 @@ namespace AlroZa.Screens
 
 			liveDebugger_.GameMode = gameModeSettings_.Name;
 
-            lightmapDrawer_ = new LightingDrawer(Playfield.Width, Playfield.Height, Color.Black);
+            lightmapDrawer_ = new LightingDrawerPro(Playfield.Width, Playfield.Height, Color.Black);
 
             // The order of adding does not set the layer order; Draw calls the playfield drawers
             // in its own fixed order.
@@ -371,7 +370,7 @@ namespace AlroZa.Screens
             {
                 if (PlayerState.Players[i] != null && 
                     PlayerState.Players[i].IsUsingKeyboard &&
-                    PlayerState.Players[i].ControllingHero.State != CreatureState.Weak7)
+                    PlayerState.Players[i].ControllingHero.State != CreatureState.Dead)
                         keyboardIsControlling = true;
             }
 

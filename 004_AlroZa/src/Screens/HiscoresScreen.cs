@@ -59,7 +59,7 @@ namespace AlroZa.Screens
 
             // Centres the panel in the virtual screen. With the 900x560 panel, its corner sits 450
             // left of the centre and 280 above it.
-            panelTopLeft_ = new Vector2(Constants.ScreenWidth / 2 - panel_.Width / 2, Constants.ScreenHeight / 2 - panel_.Height / 2);
+            panelTopLeft_ = new Vector2(Constants.ViewportWidth / 2 - panel_.Width / 2, Constants.ViewportHeight / 2 - panel_.Height / 2);
             // Click area for Back, in the same virtual coordinates as the drawing. It starts 10
             // pixels left of and above the point where DrawBackButton places the button.
             backToMenuRectangle_ = new Rectangle(background_.Width - 140, background_.Height - 65, 50, 50);
@@ -104,7 +104,7 @@ namespace AlroZa.Screens
             int top = (int)panelTopLeft_.Y + 60;
 
             TextDrawing.DrawCenteredText(spriteBatch, font_, "HISCORES - " + HiscoresSet.Lists[currentIndex_].ListName,
-                Constants.ScreenWidth / 2, top, Color.White, Color.Black);
+                Constants.ViewportWidth / 2, top, Color.White, Color.Black);
             top += 40;
             for (int i = 0; i < HiscoresSet.Lists[currentIndex_].Entries.Length; i++)
             {
@@ -120,7 +120,7 @@ namespace AlroZa.Screens
 
                 TextDrawing.DrawCenteredText(spriteBatch, font_, score, (int)panelTopLeft_.X + 100, top, Color.GhostWhite, Color.Black);
                 TextDrawing.DrawCenteredText(spriteBatch, smallFont_, waveString, (int)panelTopLeft_.X + 225, top, Color.DarkGray, Color.Black);
-                TextDrawing.DrawCenteredText(spriteBatch, font_, playerName, Constants.ScreenWidth / 2 + 58, top, Color.Khaki, Color.Black);
+                TextDrawing.DrawCenteredText(spriteBatch, font_, playerName, Constants.ViewportWidth / 2 + 58, top, Color.Khaki, Color.Black);
                 TextDrawing.DrawCenteredText(spriteBatch, smallFont_, current.ClassName.ToUpper(), (int)panelTopLeft_.X + 795, top, tempColor, Color.Black);
             }
         }
@@ -241,8 +241,8 @@ namespace AlroZa.Screens
         {
             // The 57 keeps the arrows level with the title drawn at 60.
             int horizontal = (int)panelTopLeft_.Y + 57;
-            Vector2 leftArrowLocation = new Vector2(Constants.ScreenWidth / 2 - panel_.Width / 2 + 100, horizontal);
-            Vector2 rightArrowLocation = new Vector2(Constants.ScreenWidth / 2 + panel_.Width / 2 - 100, horizontal);
+            Vector2 leftArrowLocation = new Vector2(Constants.ViewportWidth / 2 - panel_.Width / 2 + 100, horizontal);
+            Vector2 rightArrowLocation = new Vector2(Constants.ViewportWidth / 2 + panel_.Width / 2 - 100, horizontal);
             // The origin is the centre of the 100x100 frame, so at scale 0.5 each arrow covers
             // 50x50 around its location. The left arrow is the same image turned by pi.
             Vector2 origin = new Vector2(50, 50);

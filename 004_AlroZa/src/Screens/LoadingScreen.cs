@@ -1,5 +1,4 @@
 using System;
-using AlroZa.GameObjects;
 using ScreenManagement;
 using ScreenManagement.Services;
 using Microsoft.Xna.Framework;

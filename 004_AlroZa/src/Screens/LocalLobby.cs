@@ -5,14 +5,12 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ScreenManagement;
 using Microsoft.Xna.Framework.Audio;
-using MiroDor;
 using MiroDor.Graphics;
 using AlroZa.Creatures;
 using AlroZa.ScreenComponents;
 using TorteNor;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using AlroZa.Missions;
 
 namespace AlroZa.Screens
 {

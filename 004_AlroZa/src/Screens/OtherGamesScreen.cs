@@ -1,6 +1,4 @@
 using System;
-using MiroDor;
-using MiroDor.Common;
 using MiroDor.Graphics;
 using ScreenManagement;
 using Microsoft.Xna.Framework;

@@ -49,9 +49,8 @@ namespace AlroZa.Sound
 
             waveBank_ = new WaveBank(audioEngine_, "Content/Ingame Waves.xwb");
             waveBank2_ = new WaveBank(audioEngine_, "Content/Peripheral.xwb");
-            // Streaming bank, so music is read from disk while it plays instead of being loaded
-            // whole.
-            streamingWaveBank_ = new WaveBank(audioEngine_, "Content/Music.xwb", 0, 8);
+            // Loaded whole: MonoGame's DesktopGL can't stream XACT wave banks from disk.
+            streamingWaveBank_ = new WaveBank(audioEngine_, "Content/Music.xwb");
 
             sfxBank_ = new SoundBank(audioEngine_, "Content/Ingame Sounds.xsb");
             musicBank_ = new SoundBank(audioEngine_, "Content/Music.xsb");

@@ -150,7 +150,7 @@ namespace AlroZa.Creatures.Controller
             // With no hero to chase, the bat heads for a random border position.
             if (nearestHero == null)
             {
-                return Playfield.GetRandomPosition(PlayfieldLocation.Border);
+                return Playfield.GetRandomPosition(PlayfieldLocation.AnyBorder);
             } 
             else
             {

@@ -1,6 +1,5 @@
 using System;
 using MiroDor;
-using MiroDor.Common.Geometry;
 using Microsoft.Xna.Framework;
 using AlroZa.Creatures.Specials;
 

@@ -18,7 +18,7 @@ namespace AlroZa.Creatures.Controller
         
         #region ICreatureController Members
 
-        public AlroZa.dCreatureControllerFinished CallbackFunction
+        public dCreatureControllerFinished CallbackFunction
         {
             get;
             set;
@@ -30,7 +30,7 @@ namespace AlroZa.Creatures.Controller
             set;
         }
 
-        public AlroZa.ITargetSelector TargetSelector
+        public ITargetSelector TargetSelector
         {
             get;
             set;

@@ -1,12 +1,11 @@
 using System;
-using AlroZa.Effects;
 using MiroDor;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ScreenManagement;
+using TorteNor;
 
 namespace AlroZa.Creatures.Controller
 {
@@ -56,7 +55,7 @@ namespace AlroZa.Creatures.Controller
 
         public void Update(GameTime gameTime)
         {
-            if (ControllingCreature.State == CreatureState.STATE_DEAD)
+            if (ControllingCreature.State == CreatureState.Dead)
                 return;
 
             bool endFrenzy = this.tpEndFrenzy < gameTime.TotalGameTime;  
@@ -113,7 +112,7 @@ namespace AlroZa.Creatures.Controller
         /// </summary>
         public void HandleInput(InputState input)
         {
-            if (ControllingCreature.State == CreatureState.STATE_DEAD || ControllingCreature.Player == null)
+            if (ControllingCreature.State == CreatureState.Dead || ControllingCreature.Player == null)
                 return;
         
             if (ControllingCreature.Player.XboxPlayerIndex == null)

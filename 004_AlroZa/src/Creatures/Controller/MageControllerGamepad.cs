@@ -4,7 +4,6 @@ using ScreenManagement.Services;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
-using MiroDor;
 
 namespace AlroZa.Creatures.Controller
 {
@@ -31,7 +30,7 @@ namespace AlroZa.Creatures.Controller
         {
             // This replaces the base input handling, so the guards are repeated here and
             // HandleOtherInput is never called.
-            if(ControllingCreature.State == CreatureState.Paused || ControllingCreature.Player == null)
+            if(ControllingCreature.State == CreatureState.Dead || ControllingCreature.Player == null)
                 return;
 
             if(ControllingCreature.Player.XboxPlayerIndex == null)
@@ -50,7 +49,7 @@ namespace AlroZa.Creatures.Controller
                 // going; DrainMana decides that.
                 if(! fire_
                     && ControllingCreature.Attributes.Mana > 2.5f
-                    && ControllingCreature.State != CreatureState.Paused
+                    && ControllingCreature.State != CreatureState.Dead
                     )
                 {
                     fire_ = true;

@@ -90,7 +90,7 @@ namespace AlroZa.Creatures.Controller
             
             // During knockback no mana is drained and no start or stop is detected, so fire_
             // carries over unchanged.
-            if (ControllingCreature.State != CreatureState.KnockedBack)
+            if (ControllingCreature.State != CreatureState.Dead)
             {
                 FireInferno();
             }

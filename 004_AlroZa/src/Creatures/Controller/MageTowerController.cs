@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using ScreenManagement;
+using TorteNor;
 using MiroDor;
 
 namespace AlroZa.Creatures.Controller
@@ -34,7 +35,7 @@ namespace AlroZa.Creatures.Controller
 
         #region ICreatureController Members
 
-        public AlroZa.dCreatureControllerFinished CallbackFunction
+        public dCreatureControllerFinished CallbackFunction
         {
             get;
             set;
@@ -46,7 +47,7 @@ namespace AlroZa.Creatures.Controller
             set;
         }
 
-        public AlroZa.ITargetSelector TargetSelector
+        public ITargetSelector TargetSelector
         {
             get;
             set;
@@ -58,7 +59,6 @@ namespace AlroZa.Creatures.Controller
             // The tower never moves. Its position is only jittered around the spawn point while
             // spawning.
             ControllingCreature.TargetMovementVector = Vector2.Zero;
-            spawnPosition_ = ControllingCreature.Position;
 
             for (int i = 0; i < shootingDirections_; ++i)
             {
@@ -69,6 +69,7 @@ namespace AlroZa.Creatures.Controller
 
         public void Initialize(Microsoft.Xna.Framework.GameTime gameTime)
         {            
+            spawnPosition_ = ControllingCreature.Position;
         }
 
         public void Update(Microsoft.Xna.Framework.GameTime gameTime)
@@ -76,9 +77,9 @@ namespace AlroZa.Creatures.Controller
             switch (mode_)
             {
                 case Mode.Spawning:
-                    // Stays in Spawning while the creature is Idling. Once its state changes, the
+                    // Stays in Mode.Spawning while the creature is Spawning. Once its state changes, the
                     // first charge is set to 1 s.
-                    if (ControllingCreature.State != CreatureState.Idling)
+                    if (ControllingCreature.State != CreatureState.Spawning)
                     {
                         mode_ = Mode.Idle;
                         chargeTimer_ = new TimeSpan(0, 0, 0, 0, 1000);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TorteNor;
 using AlroZa.Creatures;
-using MiroDor;
 
 namespace AlroZa.Creatures.Controller
 {

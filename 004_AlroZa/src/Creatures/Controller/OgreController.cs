@@ -217,7 +217,7 @@ namespace AlroZa.Creatures.Controller
                     if (distanceToDestinationCheck)
                     {
                         StopSpeedBoost();
-                        ControllingCreature.Stomp();
+                        ControllingCreature.Stomp(null);
                         ControllingCreature.Attack();
                         mode_ = Mode.Attacking;
                     }
@@ -247,7 +247,7 @@ namespace AlroZa.Creatures.Controller
                     break;
 
                 case Mode.Roaring:
-                    if (ControllingCreature.State != CreatureState.Roaring)
+                    if (ControllingCreature.State != CreatureState.Casting)
                     {
                         // A short 250 ms pause follows the roar before the next decision.
                         timeStandAround_ = new TimeSpan(0, 0, 0, 0, 250);

@@ -1,6 +1,5 @@
 using System;
 using TorteNor;
-using MiroDor.Common.Geometry;
 using Microsoft.Xna.Framework;
 
 namespace AlroZa.Creatures.Controller
@@ -68,7 +67,7 @@ namespace AlroZa.Creatures.Controller
 
         private bool CanAttackTarget()
         {
-            bool isStunned = ControllingCreature.State == CreatureState.Stunned || ControllingCreature.State == CreatureState.Stunning || ControllingCreature.State == CreatureState.Dead;
+            bool isStunned = ControllingCreature.State == CreatureState.Dying || ControllingCreature.State == CreatureState.Attacking || ControllingCreature.State == CreatureState.Dead;
             bool attackAvailable = tpNextAttack_ <= GameState.GameTime.TotalGameTime.TotalMilliseconds;
             // When attacks_ reaches maxAttacks_, no attack happens until SetupAttackPhase resets
             // it.
@@ -124,7 +123,7 @@ namespace AlroZa.Creatures.Controller
             else
             {
                 // A stunned creature gets no new movement vector, so it keeps the last one.
-                if (ControllingCreature.State != CreatureState.Stunned && ControllingCreature.State != CreatureState.Stunning)
+                if (ControllingCreature.State != CreatureState.Dying && ControllingCreature.State != CreatureState.Attacking)
                 {
                     vectorToTarget.Normalize();
                     ControllingCreature.TargetMovementVector = new Vector2(vectorToTarget.X, vectorToTarget.Y);

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using ScreenManagement;
 using TorteNor;
 
-using MiroDor;
 
 namespace AlroZa.Creatures.Controller
 {

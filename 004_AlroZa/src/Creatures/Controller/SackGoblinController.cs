@@ -3,10 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TorteNor;
 using MiroDor;
-using MiroDor.Graphics;
-using TorteNor.Tile;
 using ScreenManagement;
-using TorteNor.Weapon;
 
 namespace AlroZa.Creatures.Controller
 {

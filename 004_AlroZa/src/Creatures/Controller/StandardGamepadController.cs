@@ -4,7 +4,6 @@ using ScreenManagement;
 using ScreenManagement.Services;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using MiroDor;
 
 namespace AlroZa.Creatures.Controller
 {
@@ -46,7 +45,7 @@ namespace AlroZa.Creatures.Controller
 
         public virtual void HandleInput(InputState input)
         {
-            if(ControllingCreature.State != CreatureState.Paused)
+            if(ControllingCreature.State != CreatureState.Dead)
             {
                 HandleMovement(input);
                 HandleOtherInput(input);
@@ -56,7 +55,7 @@ namespace AlroZa.Creatures.Controller
         protected void HandleOtherInput(InputState input)
         {
             // The guards are repeated because subclasses call these protected methods directly.
-            if(ControllingCreature.State == CreatureState.Paused || ControllingCreature.Player == null)
+            if(ControllingCreature.State == CreatureState.Dead || ControllingCreature.Player == null)
                 return;
 
             if(ControllingCreature.Player.XboxPlayerIndex == null)
@@ -104,7 +103,7 @@ namespace AlroZa.Creatures.Controller
 
         protected void HandleMovement(InputState input)
         {
-            if(ControllingCreature.State == CreatureState.Paused || ControllingCreature.Player == null)
+            if(ControllingCreature.State == CreatureState.Dead || ControllingCreature.Player == null)
                 return;
 
             if(ControllingCreature.Player.XboxPlayerIndex == null)

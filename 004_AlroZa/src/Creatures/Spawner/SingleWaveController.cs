@@ -136,7 +136,7 @@ namespace AlroZa.Creatures.Spawner
 	        int requisitionedCreatures = subWave.Amount + Constants.ReservedCreatureSlots;
 
 	        //check if multiplication by numbers of player is enabled
-	        if (subWave.PlayerMultiplicationMode == PlayerMultiplicationMode.CreatureAmount ||
+	        if (subWave.PlayerMultiplicationMode == PlayerMultiplicationMode.Amount ||
 	            subWave.PlayerMultiplicationMode == PlayerMultiplicationMode.Both)
 	        {
 	            //multiply wanted amount with number of players
@@ -168,7 +168,7 @@ namespace AlroZa.Creatures.Spawner
 
 			// Player scaling combines with hpMultiplier_: 3 players and HpMultiplier 1.5 give
 			// creatures 4.5 times health.
-			if (subWave.PlayerMultiplicationMode == PlayerMultiplicationMode.CreatureHealth ||
+			if (subWave.PlayerMultiplicationMode == PlayerMultiplicationMode.Life ||
 					subWave.PlayerMultiplicationMode == PlayerMultiplicationMode.Both)
 			{
 				//Creature health will be multiplied with #players
@@ -178,7 +178,7 @@ namespace AlroZa.Creatures.Spawner
 			int creatureAmount = subWave.Amount;
 
             //Check if wave should be multiplied by players
-            if (subWave.PlayerMultiplicationMode == PlayerMultiplicationMode.CreatureAmount ||
+            if (subWave.PlayerMultiplicationMode == PlayerMultiplicationMode.Amount ||
 					subWave.PlayerMultiplicationMode == PlayerMultiplicationMode.Both)
 			{
 				// Same amount rule as CanSpawnSubwave; keep both in step so the pool check covers
@@ -192,7 +192,7 @@ namespace AlroZa.Creatures.Spawner
             for (int i = 0; i < creatureAmount; i++)
 			{
                 //Instanciate creature
-                Creature enemy = Playfield.CreatureManager.CreateCreature((int)subWave.CreatureId, Team.Bad,
+                Creature enemy = Playfield.CreatureManager.CreateCreature((int)subWave.CreatureId, Team.Zombies,
 			    						creatureLevel, effectiveHealthMultiplicator, damageMultiplier_, Playfield.GetRandomPosition(subWave.SpawnLocation));
 
                 //Check if random position interferes with an existing creatureObject
@@ -208,7 +208,7 @@ namespace AlroZa.Creatures.Spawner
                 }
                 
                 //Store the list of possible targets
-                enemy.SetTargets(CreatureManager.TeamMembers[Team.Good]);
+                enemy.SetTargets(CreatureManager.TeamMembers[Team.Heroes]);
             }
 		}
 

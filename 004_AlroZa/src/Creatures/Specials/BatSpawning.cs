@@ -13,7 +13,7 @@ namespace AlroZa.Creatures.Specials
             Creature newBat;
 
             //Instanciate creature one meter before player
-            newBat = Playfield.CreatureManager.CreateCreature(15, TorteNor.Team.Bad, 1, 1, PlayerState.ActiveHeroes.Count(), position + (100 * orientation));
+            newBat = Playfield.CreatureManager.CreateCreature(15, TorteNor.Team.Zombies, 1, 1, PlayerState.ActiveHeroes.Count(), position + (100 * orientation));
 
             // When no creature is created, the special does nothing.
             if (newBat == null) 
@@ -25,7 +25,7 @@ namespace AlroZa.Creatures.Specials
             newBat.Controller.TargetSelector = new Controller.NearestTargetSelector();
 
             //Store the list of possible targets
-            newBat.SetTargets(Playfield.CreatureManager.TeamMembers[TorteNor.Team.Good]);
+            newBat.SetTargets(Playfield.CreatureManager.TeamMembers[TorteNor.Team.Heroes]);
 
             //Inhibit levelup of Creature
             newBat.Attributes.Experience = 0;

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using AlroZa.Loader;
 using TorteNor;
-using TorteNor.Particles;
 
 namespace AlroZa.Creatures.Specials
 {

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 
 using AlroZa.Creatures.Controller;
 
-using MiroDor;
 #endregion
 
 namespace AlroZa.Creatures.Specials

@@ -82,7 +82,7 @@ namespace AlroZa.Creatures.Specials
                 int type = BpRandom.GetRandomInteger(1, 3);
                 short time = (short)BpRandom.GetRandomInteger(2900, 3800);
 
-                caster_.BattleGear.PlaceExplosive(position, caster_, 250, 300, time, false, type, Explosive.BombType.Default);
+                caster_.BattleGear.PlaceExplosive(position, caster_, 250, 300, time, false, type, Explosive.BombType.OverlordBomb);
             }
         }
 
@@ -92,7 +92,7 @@ namespace AlroZa.Creatures.Specials
             // The bat appears 300 units from the given position in a random direction.
             Vector2 spawnPosition = approximatePosition + direction * 300;
 
-            Creature c = Playfield.CreatureManager.CreateCreature(15, Team.Undead, 4, 1, 1, spawnPosition);
+            Creature c = Playfield.CreatureManager.CreateCreature(15, Team.Zombies, 4, 1, 1, spawnPosition);
 
             // CreateCreature can return null, and then no bat is added.
             if (c != null)
@@ -103,7 +103,7 @@ namespace AlroZa.Creatures.Specials
                 c.Animation.DrawScale = 1.4f;
                 c.Orientation = Vector2.UnitY;
                 c.Controller = new Controller.BatController(c);
-                c.SetTargets(Playfield.CreatureManager.TeamMembers[Team.PlayerTeam]);
+                c.SetTargets(Playfield.CreatureManager.TeamMembers[Team.Heroes]);
             }
         }
     }

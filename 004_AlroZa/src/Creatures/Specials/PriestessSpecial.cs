@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using TorteNor;
-using TorteNor.Items.Weapons;
 using ScreenManagement.Services;
 using Microsoft.Xna.Framework.Graphics;
-using ScreenManagement.Screens;
-using AlroZa.ParticleSystems;
 
 namespace AlroZa.Creatures.Specials
 {
@@ -32,9 +29,9 @@ namespace AlroZa.Creatures.Specials
             // gets all player creatures around (i.e. players and decoys)
             List<CreatureBase> cbs;
             List<float> distances;
-            // The radius is 220, and only Team.Player creatures are returned, which includes
+            // The radius is 220, and only Team.Heroes creatures are returned, which includes
             // decoys.
-            CollisionDetection.GetCreaturesInRadius(CreaturesAround, position, Constants.HealingAuraRadius, out cbs, out distances, Team.Player);
+            CollisionDetection.GetCreaturesInRadius(CreaturesAround, position, Constants.HealingAuraRadius, out cbs, out distances, Team.Heroes);
             foreach(CreatureBase cb in cbs)
             {
                 // applying the heal to players

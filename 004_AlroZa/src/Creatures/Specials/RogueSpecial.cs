@@ -1,18 +1,10 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using MiroDor;
-using MiroDor.Graphics;
-using MiroDor.System;
 
 using TorteNor;
 
 using AlroZa;
-using AlroZa.Graphics;
-using AlroZa.Objects;
-using AlroZa.Objects.LevelObjects;
-using AlroZa.Objects.Particles;
-using AlroZa.Items;
 
 namespace AlroZa.Creatures.Specials
 {
@@ -29,7 +21,7 @@ namespace AlroZa.Creatures.Specials
         {
             // Spawns 100 units along orientation, e.g. position (200,300) with orientation (1,0)
             // gives (300,300).
-            Creature cr= Playfield.CreatureManager.CreateCreature(1011, Team.Hero, 1, 1f, 1, position + (100f * orientation));
+            Creature cr= Playfield.CreatureManager.CreateCreature(1011, Team.Heroes, 1, 1f, 1, position + (100f * orientation));
 
             if (cr != null)
             {

@@ -3,12 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using TorteNor;
 
-using MiroDor;
-using MiroDor.System;
-using MiroDor.Graphics;
 
-using AlroZa.Items;
-using AlroZa.Objects;
 
 namespace AlroZa.Creatures.Specials
 {

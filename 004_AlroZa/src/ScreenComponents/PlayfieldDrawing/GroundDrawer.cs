@@ -37,7 +37,7 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 		private struct DecoLocation
 		{
 			public int DecoIndex;
-			public IntTupel Position;
+			public Point Position;
 		}
 		#endregion
 
@@ -82,9 +82,9 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 		#region Initialization
 		protected override void Load()
 		{
-			this.decoTexture_ = this.Parent.ContentManager.Load<Texture2D>("graphics/spritesheets/ground-deco");
-			this.groundTexture_ = this.Parent.ContentManager.Load<Texture2D>("graphics/spritesheets/ground");
-			this.overgrowTexture_ = this.Parent.ContentManager.Load<Texture2D>("graphics/spritesheets/overgrow");
+			this.decoTexture_ = this.Parent.ContentManager.Load<Texture2D>("Graphics/Spritesheets/ground-deco");
+			this.groundTexture_ = this.Parent.ContentManager.Load<Texture2D>("Graphics/Spritesheets/ground");
+			this.overgrowTexture_ = this.Parent.ContentManager.Load<Texture2D>("Graphics/Spritesheets/overgrow");
 
 			this.groundRenderTarget_ = new RenderTarget2D(this.Parent.ScreenManager.GraphicsDevice,
 				Playfield.Width, Playfield.Height,
@@ -243,7 +243,7 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 					if (findDeco)
 					{
 						DecoLocation decoLocation = new DecoLocation();
-						decoLocation.Position = new IntTupel(x, y);
+						decoLocation.Position = new Point(x, y);
 
 						int variationOffset = (int)this.Location * this.decoVariantsPerLocation_;
 						decoLocation.DecoIndex = BpRandom.GetRandomInteger(variationOffset + 1,

@@ -52,11 +52,11 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
     // load content
     protected override void Load()
     {
-      groundPatches_ = Parent.ContentManager.Load<SpriteSheet>( "graphics/spritesheets/groundpatches/groundpatches" );
+      groundPatches_ = Parent.ContentManager.Load<SpriteSheet>( "Graphics/Spritesheets/groundpatches/groundpatches" );
       
-      decoSprites1_ = Parent.ContentManager.Load<SpriteSheet>( "graphics/spritesheets/deco/layer0" );
-      decoSprites2_ = Parent.ContentManager.Load<SpriteSheet>( "graphics/spritesheets/deco/layer1" );
-      decoSprites3_ = Parent.ContentManager.Load<SpriteSheet>( "graphics/spritesheets/deco/layer2" );
+      decoSprites1_ = Parent.ContentManager.Load<SpriteSheet>( "Graphics/Spritesheets/deco/layer0" );
+      decoSprites2_ = Parent.ContentManager.Load<SpriteSheet>( "Graphics/Spritesheets/deco/layer1" );
+      decoSprites3_ = Parent.ContentManager.Load<SpriteSheet>( "Graphics/Spritesheets/deco/layer2" );
 
       groundRenderTarget_ = new RenderTarget2D( Parent.ScreenManager.GraphicsDevice, 
                                                 width_, height_, false, 

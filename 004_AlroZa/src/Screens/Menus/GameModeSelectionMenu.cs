@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AlroZa.Entities;
 using ScreenManagement;
 
 namespace AlroZa.Screens.Menus

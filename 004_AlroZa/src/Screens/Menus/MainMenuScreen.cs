@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using AlroZa.Const;
 using ScreenManagement;
 using ScreenManagement.Services;
 using TorteNor;
