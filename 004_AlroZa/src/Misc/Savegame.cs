@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml.Serialization;
 using TorteNor.WaveControl;
 
-using EasyStorage;
 using MiroDor.Storage;
 #endregion
 

@@ -14,7 +14,7 @@ namespace AlroZa.Screens
     {
         #region Fields
 
-        private const string usageText_ = "A, Enter, Space = ok\nB, Esc = cancel";
+        private const string usageText_ = "A, Enter = ok     B, Esc = cancel";
 
         private string message_;
 

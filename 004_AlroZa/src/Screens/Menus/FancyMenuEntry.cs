@@ -19,11 +19,6 @@ namespace AlroZa.Screens.Menus
         public static ISoundMaster Sound;
 
         /// <summary>
-        /// The cue played when an entry becomes selected or is chosen.
-        /// </summary>
-        private const string MenuCue = "menu-select";
-
-        /// <summary>
         /// 0 = not selected, 1 = fully selected; moves over a quarter second.
         /// </summary>
         private float selectionFade_;
@@ -109,7 +104,7 @@ namespace AlroZa.Screens.Menus
         {
             if (Sound != null)
             {
-                Sound.PlaySfx(MenuCue, GameState.ViewportCenter);
+                Sound.PlaySfx("menu-select", GameState.ViewportCenter);
             }
         }
 
