@@ -11,16 +11,6 @@ namespace AlroZa.Creatures.Controller
     /// </summary>
     class DecoyController : ICreatureController
     {
-        #region Fields
-
-        /// <summary>
-        /// Milliseconds the decoy has stood. A standing creature skips the base update that
-        /// counts LifeTime, so the decoy counts it here.
-        /// </summary>
-        private int timeStanding_;
-
-        #endregion
-
         #region ICreatureController Members
 
         public Creature ControllingCreature
@@ -53,20 +43,10 @@ namespace AlroZa.Creatures.Controller
         }
 
         /// <summary>
-        /// Ends the decoy once it has stood longer than its LifeTime (0 = no limit).
+        /// The decoy does nothing; its LifeTime ends it.
         /// </summary>
         public void Update(GameTime gameTime)
         {
-            if (ControllingCreature.State == CreatureState.Dying || ControllingCreature.State == CreatureState.Dead)
-            {
-                return;
-            }
-
-            timeStanding_ += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
-            if (ControllingCreature.LifeTime != 0 && timeStanding_ > ControllingCreature.LifeTime)
-            {
-                ControllingCreature.Kill();
-            }
         }
 
         public void HandleInput(InputState input)
