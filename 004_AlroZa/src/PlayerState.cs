@@ -48,7 +48,7 @@ namespace AlroZa
                 List<Hero> heroes = new List<Hero>();
                 for (int i = 0; i < 4; i++)
                 {
-                    if (Players[i] != null)
+                    if (Players[i] != null && Players[i].ControllingHero != null)
                         heroes.Add(Players[i].ControllingHero);
                 }
 

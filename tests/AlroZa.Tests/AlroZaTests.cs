@@ -21,6 +21,7 @@ namespace AlroZa.Tests
     /// The game's own rules (004_AlroZa): scores and hiscores, saving, game modes, heroes' deaths
     /// and revivals, power-ups.
     /// </summary>
+    [Collection("Playfield")]
     public class AlroZaTests
     {
         #region Fixture

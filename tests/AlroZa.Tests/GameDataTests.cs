@@ -17,6 +17,7 @@ namespace AlroZa.Tests
     /// Loads the shipped data files (004_AlroZa/Content/Data) through the game's own loaders, in the
     /// order AlroZaGame.Initialize uses, and checks the ids and names the code relies on.
     /// </summary>
+    [Collection("Playfield")]
     public class GameDataTests
     {
         #region Fixture

@@ -187,7 +187,7 @@ namespace AlroZa.ScreenComponents
 
             spriteBatch.Draw(creatureSpriteSheets_[c.AnimationProfile.SpriteSheet].Texture, destRect, sourceRect, c.ColorTint, angle, c.AnimationProfile.Center, SpriteEffects.None, 0f);
 
-            if (c.SpecialReadyFlag && buttonBlink_)
+            if (c.SpecialReadyFlag && buttonBlink_ && c.Player != null)
             {
                 Color color = new Color(0.8f, 0.8f, 0.8f, 0.8f);
                 float scale = 0.4f;

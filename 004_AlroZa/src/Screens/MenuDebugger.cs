@@ -25,6 +25,7 @@ namespace AlroZa.Screens
         {
             base.LoadContent();
             gameFont_ = base.ContentManager.Load<SpriteFont>("Fonts/gamefont");
+            Playfield.Initialize();
             ShowCreatures();
         }
 
@@ -67,10 +68,11 @@ namespace AlroZa.Screens
 
             // Replaces the global Playfield managers. Each return to this view builds new ones.
             CreatureManager manager = new CreatureManager(Playfield.CreaturePool);
+            manager.Reset();
             manager.DebugCreatures = true;
             manager.AddSpawner(new CreaturePresenter());
             Playfield.CreatureManager = manager;
-            Playfield.ProjectileManager = new GameObjectManager<Projectile>();
+            Playfield.ProjectileManager = new GameObjectManager<Projectile>(Playfield.ProjectilePool, @"Graphics/Spritesheets/projectiles");
             this.AddComponent(Playfield.CreatureManager);
             this.AddComponent(Playfield.ProjectileManager);
             // Projectiles share the playfield bounds with the creature manager set here.

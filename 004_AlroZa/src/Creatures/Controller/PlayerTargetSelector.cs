@@ -31,7 +31,7 @@ namespace AlroZa.Creatures.Controller
             float lenght = float.MaxValue;
             for (int i = 0; i < 4; ++i)
             {
-                if (null != PlayerState.Players[i])
+                if (null != PlayerState.Players[i] && null != PlayerState.Players[i].ControllingHero)
                 {
                     if (PlayerState.Players[i].ControllingHero.Attributes.Life > 0f)
                     {
