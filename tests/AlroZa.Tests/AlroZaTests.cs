@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using AlroZa.Creatures;
 using AlroZa.Loader;
 using AlroZa.Misc;
 using AlroZa.Screens.Menus;
 using MiroDor.Storage;
-using ParticleEngine;
-using ScreenManagement.Services;
 using TorteNor;
 using TorteNor.WaveControl;
 using Xunit;
@@ -25,41 +22,6 @@ namespace AlroZa.Tests
     public class AlroZaTests
     {
         #region Fixture
-
-        private static readonly object lock_ = new object();
-        private static bool loaded_;
-
-        /// <summary>
-        /// Loads the data the way AlroZaGame does (Content/Data relative to the working directory),
-        /// with a silent sound master and an empty particle registry.
-        /// </summary>
-        private static void LoadGame()
-        {
-            lock (lock_)
-            {
-                if (loaded_)
-                {
-                    return;
-                }
-                for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); !File.Exists("Content/Data/creatureData.xml"); dir = dir.Parent)
-                {
-                    string game = Path.Combine(dir.FullName, "004_AlroZa");
-                    Directory.SetCurrentDirectory(File.Exists(Path.Combine(dir.FullName, "Content/Data/creatureData.xml")) ? dir.FullName : game);
-                }
-                GameObject.Sound = new SilentSound();
-                GameObject.ParticleMultiSystem = new ParticleMultiSystem();
-                GameState.GameTime = new GameTime();
-                AnimationLoader.Initialize();
-                PowerUpLoader.Initialize();
-                DamageSphereLoader.Initialize();
-                ProjectileLoader.Initialize();
-                WeaponLoader.Initialize();
-                AttackPatternLoader.Initialize();
-                CreatureLoader.Initialize();
-                Playfield.Initialize();
-                loaded_ = true;
-            }
-        }
 
         private static Hero NewHero(int slot)
         {
@@ -156,7 +118,7 @@ namespace AlroZa.Tests
         [Fact]
         public void FourGameModesWithTheirLocks()
         {
-            LoadGame();
+            GameFixture.SetupPlayfield();
             StorageDeviceHandling.SharedSaveDevice = new EasyStorage.SharedSaveDevice();
             // The modes read their wave patterns from the save device first (the wave editor's files).
             var saved = new Dictionary<char, byte[]>();
@@ -203,7 +165,7 @@ namespace AlroZa.Tests
         [Fact]
         public void DeadHeroesAreRevivedOnlyWhileOneLives()
         {
-            LoadGame();
+            GameFixture.SetupPlayfield();
             Hero first = NewHero(0);
             Hero second = NewHero(1);
             try
@@ -234,7 +196,7 @@ namespace AlroZa.Tests
         [Fact]
         public void UpgradesStackToTheLastLevelThenScore()
         {
-            LoadGame();
+            GameFixture.SetupPlayfield();
             Hero hero = CreatureLoader.GetCreatureAsPlayer(1001);
             hero.Class = CharacterClass.Rogue;
             hero.ScoreCounter = new ScoreCounter("Tag", "Rogue");
@@ -287,23 +249,6 @@ namespace AlroZa.Tests
             {
                 get { return MenuEntries; }
             }
-        }
-
-        /// <summary>
-        /// No sound card in tests.
-        /// </summary>
-        private class SilentSound : ISoundMaster
-        {
-            public void PlaySfx(string soundName, Vector2 position) { }
-            public void PlayMusic(string musicName, bool restart) { }
-            public void PlayLoop(string soundName, AudioEmitter audioEmitter) { }
-            public void StopLoop() { }
-            public void FadeOutMusic() { }
-            public void StopMusic() { }
-            public void SetMusicVolume(float volume) { }
-            public void SetSfxVolume(float volume) { }
-            public void Update(GameTime gameTime) { }
-            public void UpdateLoop(AudioEmitter audioEmitter) { }
         }
 
         #endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -52,37 +51,20 @@ namespace AlroZa.Tests
         /// </summary>
         private static void Setup()
         {
-            DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "004_AlroZa/Content/Data/creatureData.xml")))
-            {
-                dir = dir.Parent;
-            }
-            Directory.SetCurrentDirectory(Path.Combine(dir.FullName, "004_AlroZa"));
-
-            GameState.GameTime = new GameTime();
-            AnimationLoader.Initialize();
-            PowerUpLoader.Initialize();
-            DamageSphereLoader.Initialize();
-            ProjectileLoader.Initialize();
-            WeaponLoader.Initialize();
-            AttackPatternLoader.Initialize();
-            CreatureLoader.Initialize();
-
             ISoundMaster sound = DispatchProxy.Create<ISoundMaster, Recorder>();
             IParticleMultiSystem particles = DispatchProxy.Create<IParticleMultiSystem, Recorder>();
             GameServiceContainer services = new GameServiceContainer();
             services.AddService(typeof(ISoundMaster), sound);
             services.AddService(typeof(IParticleMultiSystem), particles);
-            GameObject.Sound = BattleGear.Sound = MageControllerGamepad.Sound = sound;
-            GameObject.ParticleMultiSystem = BattleGear.ParticleMultiSystem = particles;
+            BattleGear.Sound = MageControllerGamepad.Sound = sound;
+            BattleGear.ParticleMultiSystem = particles;
             Special.GameServices = LocalLobbySlot.GameServices = services;
             Recorder.Particles.Clear();
 
-            Playfield.Initialize();
+            GameFixture.SetupPlayfield(sound, particles);
             // The viewport drawer sets it each frame; heroes are kept inside it.
             GameState.DrawnArea = Playfield.Boundary;
             GameObject.CreaturesAround = Special.CreaturesAround = Playfield.CreatureManager.Creatures;
-            GameObject.TeamMembers = Playfield.CreatureManager.TeamMembers;
         }
 
         /// <summary>

@@ -22,65 +22,12 @@ namespace AlroZa.Tests
     {
         #region Fixture
 
-        private static readonly object lock_ = new object();
-        private static bool loaded_;
-
-        /// <summary>
-        /// The loaders open Content/Data/... relative to the working directory, so move there once.
-        /// </summary>
-        private static void LoadGameData()
-        {
-            lock (lock_)
-            {
-                if (loaded_)
-                {
-                    return;
-                }
-
-                if (!File.Exists("Content/Data/creatureData.xml"))
-                {
-                    Directory.SetCurrentDirectory(FindRoot("Content/Data/creatureData.xml"));
-                }
-
-                GameState.GameTime = new GameTime();
-                AnimationLoader.Initialize();
-                PowerUpLoader.Initialize();
-                DamageSphereLoader.Initialize();
-                ProjectileLoader.Initialize();
-                WeaponLoader.Initialize();
-                AttackPatternLoader.Initialize();
-                CreatureLoader.Initialize();
-                loaded_ = true;
-            }
-        }
-
-        /// <summary>
-        /// The first folder holding the given path: the test output folder, one above it, or the game
-        /// project folder beside one above it.
-        /// </summary>
-        private static string FindRoot(string path)
-        {
-            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                foreach (string candidate in new[] { dir.FullName, Path.Combine(dir.FullName, "004_AlroZa") })
-                {
-                    if (File.Exists(Path.Combine(candidate, path)) || Directory.Exists(Path.Combine(candidate, path)))
-                    {
-                        return candidate;
-                    }
-                }
-            }
-
-            throw new DirectoryNotFoundException(path + " not found");
-        }
-
         /// <summary>
         /// Particle systems are the file names in Graphics/Particles/AirSystems (AlroZaGame.LoadContent).
         /// </summary>
         private static string[] ParticleSystemNames()
         {
-            string folder = "Content/Graphics/Particles/AirSystems";
-            return Directory.GetFiles(Path.Combine(FindRoot(folder), folder)).Select(Path.GetFileNameWithoutExtension).ToArray();
+            return Directory.GetFiles("Content/Graphics/Particles/AirSystems").Select(Path.GetFileNameWithoutExtension).ToArray();
         }
 
         #endregion
@@ -88,7 +35,7 @@ namespace AlroZa.Tests
         [Fact]
         public void HeroesGetTheirWeaponsAndSpecials()
         {
-            LoadGameData();
+            GameFixture.LoadGameData();
 
             // GameStarter.cs: creature id and class per hero; the gunner's weapon is matched by name.
             var heroes = new[] { (1000, CharacterClass.Gunner, typeof(GunnerSpecial)),
@@ -124,7 +71,7 @@ namespace AlroZa.Tests
         [Fact]
         public void EveryCreatureTakesItsController()
         {
-            LoadGameData();
+            GameFixture.LoadGameData();
 
             string[] systems = ParticleSystemNames();
 
@@ -166,7 +113,7 @@ namespace AlroZa.Tests
         [Fact]
         public void PowerUpsResolveByIdAndName()
         {
-            LoadGameData();
+            GameFixture.LoadGameData();
 
             foreach (int id in new[] { 1, 2, 3, 4, 5, 10, 11, 12, 13, 14, 15, 16, 17, 20, 21, 22, 30, 31, 32 })
             {
@@ -197,7 +144,7 @@ namespace AlroZa.Tests
         [Fact]
         public void WavePatternsNameExistingCreatures()
         {
-            LoadGameData();
+            GameFixture.LoadGameData();
 
             // GameModeLoader loads the built patterns through the content manager; no device needed.
             ContentManager content = new ContentManager(new GameServiceContainer(), "Content");

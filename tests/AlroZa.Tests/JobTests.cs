@@ -26,44 +26,12 @@ namespace AlroZa.Tests
     {
         #region Fixture
 
-        public class Silent : DispatchProxy
-        {
-            protected override object Invoke(MethodInfo targetMethod, object[] args)
-            {
-                return null;
-            }
-        }
-
         /// <summary>
         /// Exposes the wave control's own clear rule.
         /// </summary>
         private class Waves : WaveControlBase
         {
             public bool Cleared { get { return IsCurrentWaveCleared(); } }
-        }
-
-        private static void Setup()
-        {
-            DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "004_AlroZa/Content/Data/creatureData.xml")))
-            {
-                dir = dir.Parent;
-            }
-            Directory.SetCurrentDirectory(Path.Combine(dir.FullName, "004_AlroZa"));
-
-            GameState.GameTime = new GameTime();
-            AnimationLoader.Initialize();
-            PowerUpLoader.Initialize();
-            DamageSphereLoader.Initialize();
-            ProjectileLoader.Initialize();
-            WeaponLoader.Initialize();
-            AttackPatternLoader.Initialize();
-            CreatureLoader.Initialize();
-
-            GameObject.Sound = DispatchProxy.Create<ISoundMaster, Silent>();
-            GameObject.ParticleMultiSystem = DispatchProxy.Create<IParticleMultiSystem, Silent>();
-            Playfield.Initialize();
-            GameObject.TeamMembers = Playfield.CreatureManager.TeamMembers;
         }
 
         private static GameTime Step(double seconds)
@@ -76,7 +44,7 @@ namespace AlroZa.Tests
         [Fact]
         public void AWaveClearsOnlyWhenItsSpawnedZombiesAreKilled()
         {
-            Setup();
+            GameFixture.SetupPlayfield();
             Wave wave = new Wave { Id = 1, MinimalDuration = 40 };
             wave.SubWaves.Add(new SubWave { Id = 0, TimePoint = 1, Amount = 2, Repetitions = 0, Interval = 5, CreatureId = 1, CreatureLevel = 1 });
             SingleWaveController spawner = new SingleWaveController();
@@ -106,7 +74,7 @@ namespace AlroZa.Tests
         [Fact]
         public void AWonMatchUnlocksTheModesAndSavesTheNamedHiscore()
         {
-            Setup();
+            GameFixture.SetupPlayfield();
             StorageDeviceHandling.SharedSaveDevice = new EasyStorage.SharedSaveDevice();
             string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                 "SavedGames", "Zenvibex-UL");
@@ -121,7 +89,7 @@ namespace AlroZa.Tests
             hero.ScoreCounter.Hiscores = GameOver.HiscoresSet.GetHiscoreList("Classic Mode");
             hero.ScoreCounter.AddScore(9500);
             GameOver.GameSettings = new GameSettings();
-            GameOver.Sound = DispatchProxy.Create<ISoundMaster, Silent>();
+            GameOver.Sound = DispatchProxy.Create<ISoundMaster, GameFixture.Silent>();
             bool trial = GameState.IsTrialMode;
             GameState.IsTrialMode = false;
             try

@@ -23,17 +23,6 @@ namespace AlroZa.Tests
     {
         #region Fixture
 
-        /// <summary>
-        /// A sound master that does nothing.
-        /// </summary>
-        public class Silent : DispatchProxy
-        {
-            protected override object Invoke(MethodInfo targetMethod, object[] args)
-            {
-                return null;
-            }
-        }
-
         static readonly GameTime Frame = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.1));
 
         /// <summary>
@@ -53,7 +42,7 @@ namespace AlroZa.Tests
         public void CancelOnTheMainMenuGoesBackToTheSplash()
         {
             MainMenuScreen.GameServices = new GameServiceContainer();
-            MainMenuScreen.GameServices.AddService(typeof(ISoundMaster), DispatchProxy.Create<ISoundMaster, Silent>());
+            MainMenuScreen.GameServices.AddService(typeof(ISoundMaster), DispatchProxy.Create<ISoundMaster, GameFixture.Silent>());
             MainMenuScreen menu = new MainMenuScreen();
             new ScreenManager(null).AddScreen(menu, PlayerIndex.Four);
             int canceled = 0;
@@ -74,7 +63,7 @@ namespace AlroZa.Tests
         public void OptionsChangedInTheMenuAreSavedWhenItClosesAndLoadBack()
         {
             StorageDeviceHandling.SharedSaveDevice = new EasyStorage.SharedSaveDevice();
-            OptionsMenuScreen.Sound = DispatchProxy.Create<ISoundMaster, Silent>();
+            OptionsMenuScreen.Sound = DispatchProxy.Create<ISoundMaster, GameFixture.Silent>();
             OptionsMenuScreen.GameSettings = new GameSettings { MusicVolume = 0.5f, SfxVolume = 1f, ShowIngameHelp = true };
             // The player's own settings.xml is put back afterwards.
             string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SavedGames", "Zenvibex-UL", "settings.xml");
