@@ -77,6 +77,8 @@ namespace AlroZa.Screens
             this.AddComponent(Playfield.ProjectileManager);
             // Projectiles share the playfield bounds with the creature manager set here.
             Projectile.PlayfieldBoundary = Playfield.Boundary;
+            GameObject.TeamMembers = Playfield.CreatureManager.TeamMembers;
+            GameObject.CreaturesAround = Playfield.CreatureManager.Creatures;
             currentView_ = DebuggingView.Creatures;
         }
 

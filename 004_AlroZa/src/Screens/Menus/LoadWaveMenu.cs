@@ -66,7 +66,7 @@ namespace AlroZa.Screens.Menus
 
             // When focus returns after the wave menu set StartWaveTrigger, this menu closes as
             // well.
-            if (gotFocus_ && waveSelectMenu_.StartWaveTrigger)
+            if (gotFocus_ && waveSelectMenu_ != null && waveSelectMenu_.StartWaveTrigger)
             {
                 this.OnCancel((PlayerIndex)ControllingPlayer);
             }
