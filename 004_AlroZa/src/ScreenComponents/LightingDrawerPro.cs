@@ -96,7 +96,8 @@ namespace AlroZa.ScreenComponents {
 
 		/// <summary>
 		/// Draws one light: the stencil centred on the object, scaled to twice its radius and
-		/// tinted by its colour times its intensity. The light members are explicit, hence the cast.
+		/// tinted by its colour. Creatures and bombs never set an intensity, so it is not used. The
+		/// light members are explicit, hence the cast.
 		/// </summary>
 		private void DrawLight ( SpriteBatch spriteBatch, GameObject gameObject ) {
 			ILightSource light = (ILightSource)gameObject;
@@ -105,7 +106,7 @@ namespace AlroZa.ScreenComponents {
 			}
 			Vector2 origin = new Vector2 ( lightStencil_.Width / 2f, lightStencil_.Height / 2f );
 			float scale = 2f * light.Radius / lightStencil_.Width;
-			spriteBatch.Draw ( lightStencil_, gameObject.Position, null, new Color ( light.Color * light.Intensity ),
+			spriteBatch.Draw ( lightStencil_, gameObject.Position, null, new Color ( light.Color ),
 				0f, origin, scale, SpriteEffects.None, 0f );
 		}//DrawLight
 
