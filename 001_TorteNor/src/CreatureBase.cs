@@ -1,4 +1,5 @@
 using System;
+using MiroDor.Graphics;
 using Microsoft.Xna.Framework;
 
 namespace TorteNor

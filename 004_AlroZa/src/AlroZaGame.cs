@@ -12,6 +12,7 @@ using AlroZa.Misc;
 using AlroZa.Screens;
 using AlroZa.Screens.Menus;
 using AlroZa.Sound;
+using MiroDor;
 using MiroDor.Graphics;
 using MiroDor.Storage;
 using ScreenManagement;

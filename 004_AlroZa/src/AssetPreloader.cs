@@ -2,6 +2,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using SpriteSheetRuntime;
 using Microsoft.Xna.Framework;
+using MiroDor;
 
 namespace AlroZa
 {

@@ -131,7 +131,8 @@ namespace EasyStorage
 
         private static string GetPath(string containerName, string fileName)
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+                Environment.SpecialFolderOption.Create),
                 folderName_, containerName, fileName);
         }
         #endregion

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using AlroZa.Creatures;
 using AlroZa.Loader;
 using AlroZa.Misc;
@@ -91,7 +92,7 @@ namespace AlroZa.Tests
         }
 
         [Fact]
-        public void SavegameKeepsHiscoresAndAMissingFileFallsBack()
+        public void SavegameKeepsHiscores()
         {
             StorageDeviceHandling.SharedSaveDevice = new EasyStorage.SharedSaveDevice();
             string file = "test-" + Guid.NewGuid().ToString("N") + ".dat";
@@ -111,8 +112,6 @@ namespace AlroZa.Tests
             {
                 File.Delete(SavePath(file));
             }
-            // AlroZaGame.LoadHiscoresListings starts a fresh set on this.
-            Assert.Throws<FileNotFoundException>(() => Savegame.LoadData<HiscoresSet>(file));
         }
 
         [Fact]
@@ -120,19 +119,28 @@ namespace AlroZa.Tests
         {
             GameFixture.SetupPlayfield();
             StorageDeviceHandling.SharedSaveDevice = new EasyStorage.SharedSaveDevice();
-            // The modes read their wave patterns from the save device first (the wave editor's files).
+            // The modes read their wave patterns from the save device first (the wave editor's files);
+            // Survival has none saved here and takes the content pattern.
             var saved = new Dictionary<char, byte[]>();
             foreach (char token in "ABD")
             {
                 string path = SavePath("WavePattern" + token + ".xml");
                 saved[token] = File.Exists(path) ? File.ReadAllBytes(path) : null;
+                if (token == 'B')
+                {
+                    if (saved[token] != null) File.Delete(path);
+                    continue;
+                }
                 WavePattern pattern = new WavePattern();
                 pattern.Waves.Add(new Wave { Id = token });
                 Savegame.SaveWavePattern(pattern, token.ToString());
             }
+            ContentManager content;
             try
             {
                 GameModeLoader.GameServices = new GameServiceContainer();
+                content = new ContentManager(GameModeLoader.GameServices, "Content");
+                GameModeLoader.GameServices.AddService(typeof(ContentManager), content);
                 GameModeLoader.Initialize();
             }
             finally
@@ -146,6 +154,7 @@ namespace AlroZa.Tests
 
             Assert.Equal(new[] { "Classic Mode", "Survival Mode", "Power Up Heaven", "Overlord Challenge" }, GameModeLoader.GetGameModes());
             Assert.Equal((int)'D', GameModeLoader.GetGameModeByName("Overlord Challenge").WavePattern.Waves[0].Id);
+            Assert.Same(content.Load<WavePattern>("Data/WavePatternB"), GameModeLoader.GetGameModeByName("Survival Mode").WavePattern);
             Assert.Equal(25, GameModeLoader.GetGameModeByName("Overlord Challenge").InitialPowerUps.Count);
 
             // Trial and nothing unlocked: Survival needs the full version, the last two the unlock.

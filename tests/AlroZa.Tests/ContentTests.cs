@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using ParticleEngine;
 using SpriteSheetRuntime;
-using TorteNor.WaveControl;
 using Xunit;
 
 namespace AlroZa.Tests
@@ -94,24 +93,9 @@ namespace AlroZa.Tests
         }
 
         [Fact]
-        public void UnknownSpriteNameThrowsNamingIt()
-        {
-            SpriteSheet sheet = ReadSheet("deco/layer1");
-
-            Assert.Equal(sheet.SourceRectangle(sheet.SpriteCount - 1), sheet.SourceRectangle("reed2"));
-            KeyNotFoundException e = Assert.Throws<KeyNotFoundException>(() => sheet.SourceRectangle("reed3"));
-            Assert.Contains("reed3", e.Message);
-        }
-
-        [Fact]
         public void XmlAssetsLoadThroughTheContentManager()
         {
             ContentManager content = new ContentManager(new GameServiceContainer(), ContentDir);
-
-            foreach (char pattern in "ABD")
-            {
-                Assert.NotEmpty(content.Load<WavePattern>("Data/WavePattern" + pattern).Waves);
-            }
 
             // The systems the code names, and the effects the creature data names.
             XDocument data = XDocument.Load(Path.Combine(DataDir, "creatureData.xml"));

@@ -5,9 +5,18 @@ using Microsoft.Xna.Framework;
 using ScreenManagement.Services;
 using TorteNor;
 using AlroZa.Loader;
+using Xunit;
 
 namespace AlroZa.Tests
 {
+    /// <summary>
+    /// Runs alone: it loads the game data and uses the playfield's static managers.
+    /// </summary>
+    [CollectionDefinition("Playfield", DisableParallelization = true)]
+    public class PlayfieldCollection
+    {
+    }
+
     /// <summary>
     /// Loads the game data and sets up the playfield for the tests in the "Playfield" collection.
     /// </summary>

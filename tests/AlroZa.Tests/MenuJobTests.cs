@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -16,7 +17,7 @@ namespace AlroZa.Tests
     /// <summary>
     /// The menus (issue 9, jobs J5, J15 and J19) driven by keys through InputState and a
     /// ScreenManager without a game: main menu back to the splash, options kept in settings.xml,
-    /// quit asked first.
+    /// Quit Game in the pause menu asked first.
     /// </summary>
     [Collection("Playfield")]
     public class MenuJobTests
@@ -102,24 +103,50 @@ namespace AlroZa.Tests
             }
         }
 
-        [Fact]
-        public void QuitIsAskedFirstAndOnlyAcceptQuits()
+        /// <summary>
+        /// Stands for the match beneath the pause menu.
+        /// </summary>
+        class Match : GameScreen
         {
-            ScreenManager manager = new ScreenManager(null);
-            int accepted = 0;
-            MessageBoxScreen cancelled = new MessageBoxScreen("Quit?");
-            cancelled.Accepted += (s, e) => accepted++;
-            manager.AddScreen(cancelled, PlayerIndex.Four);
-            Press(cancelled, Keys.Escape);
-            Assert.Equal(0, accepted);
+        }
 
-            MessageBoxScreen box = new MessageBoxScreen("Quit?");
-            PlayerIndex? who = null;
-            box.Accepted += (s, e) => who = e.PlayerIndex;
-            manager.AddScreen(box, PlayerIndex.Four);
-            Press(box, Keys.Enter);
-            Assert.Equal(PlayerIndex.Four, who);
-            Assert.True(box.IsExiting);
+        [Fact]
+        public void QuitGameInThePauseMenuIsAskedFirstAndAcceptReachesTheMainMenu()
+        {
+            // The loading screen needs a game; SDL's dummy driver makes one without a window.
+            Environment.SetEnvironmentVariable("SDL_VIDEODRIVER", "dummy");
+            using (Game game = new Game())
+            {
+                PauseMenuScreen.GameServices = MainMenuScreen.GameServices = new GameServiceContainer();
+                PauseMenuScreen.GameServices.AddService(typeof(ISoundMaster), DispatchProxy.Create<ISoundMaster, GameFixture.Silent>());
+                ScreenManager manager = new ScreenManager(game);
+                Match match = new Match();
+                PauseMenuScreen pause = new PauseMenuScreen();
+                manager.AddScreen(match, PlayerIndex.Four);
+                manager.AddScreen(pause, PlayerIndex.Four);
+
+                Press(pause, Keys.Up);          // Quit Game, the last entry
+                Press(pause, Keys.Enter);
+                Press(manager.GetScreens().Last(), Keys.Escape);
+                for (int i = 0; i < 5; i++)
+                {
+                    manager.Update(Frame);
+                }
+                Assert.Equal(new GameScreen[] { match, pause }, manager.GetScreens());
+
+                Press(pause, Keys.Enter);
+                Press(manager.GetScreens().Last(), Keys.Enter);
+                for (int i = 0; i < 20 && !manager.ContainsScreen<MainMenuScreen>(); i++)
+                {
+                    manager.Update(Frame);
+                    if (manager.GetScreens().Length == 1)
+                    {
+                        manager.Draw(Frame);    // only the loading screen is left
+                    }
+                }
+                Assert.Equal(new[] { typeof(BackgroundScreen), typeof(MainMenuScreen) },
+                    manager.GetScreens().Select(screen => screen.GetType()));
+            }
         }
     }
 }

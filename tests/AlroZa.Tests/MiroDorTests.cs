@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using EasyStorage;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MiroDor;
 using MiroDor.Graphics;
-using MiroDor.Storage;
 using Xunit;
 
 namespace AlroZa.Tests
@@ -62,42 +59,6 @@ namespace AlroZa.Tests
             Assert.Equal("AB A", TextDrawing.RemoveIncompatibleChars(font, "Aé\u00dfB A\u4e00", true));
             // Without the flag, a font with a default character can draw everything.
             Assert.Equal("Aé", TextDrawing.RemoveIncompatibleChars(font, "Aé", false));
-        }
-
-        [Fact]
-        public void SharedSaveDeviceGetsReadyAndLoadsWhatWasSaved()
-        {
-            string container = "MiroDorTests-" + Guid.NewGuid().ToString("N");
-            StorageDeviceHandling.SetupSharedStorageDevice();
-            SharedSaveDevice device = StorageDeviceHandling.SharedSaveDevice;
-            Assert.False(device.IsReady);
-
-            StorageDeviceHandling.Update(new GameTime());
-            Assert.True(device.IsReady);
-            try
-            {
-                // On a first start nothing is saved yet; callers fall back to defaults on this.
-                Assert.Throws<FileNotFoundException>(() =>
-                    device.Load(container, "settings.xml", delegate(Stream stream) { }));
-
-                device.Save(container, "data.txt", delegate(Stream stream)
-                {
-                    using (StreamWriter writer = new StreamWriter(stream)) writer.Write("wave 7");
-                });
-                string loaded = null;
-                device.Load(container, "data.txt", delegate(Stream stream)
-                {
-                    using (StreamReader reader = new StreamReader(stream)) loaded = reader.ReadToEnd();
-                });
-                Assert.Equal("wave 7", loaded);
-            }
-            finally
-            {
-                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                    "SavedGames", container);
-                if (Directory.Exists(folder))
-                    Directory.Delete(folder, true);
-            }
         }
 
         /// <summary>

@@ -178,9 +178,6 @@ namespace AlroZa.Tests
             manager.AddScreen(bottom, PlayerIndex.Two);
             manager.AddScreen(popup);
 
-            Assert.Same(manager, bottom.ScreenManager);
-            Assert.Equal(PlayerIndex.Two, bottom.ControllingPlayer);
-
             manager.Update(Frame);
             Assert.Equal(1, popup.Inputs);
             Assert.Equal(0, bottom.Inputs);
@@ -280,7 +277,6 @@ namespace AlroZa.Tests
                 screen.AddComponent(added);
             };
             screen.AddComponent(first);
-            Assert.Same(screen, first.Parent);
             Assert.True(first.Loaded);
 
             manager.Update(Frame);

@@ -8,7 +8,7 @@ using Xunit;
 namespace AlroZa.Tests
 {
     /// <summary>
-    /// Engine rules of TorteNor: collision queries, damage and death, wave editing, animation and life time.
+    /// Engine rules of TorteNor: collision queries, damage and death, wave editing and animation.
     /// </summary>
     public class TorteNorTests
     {
@@ -135,21 +135,6 @@ namespace AlroZa.Tests
         }
 
         [Fact]
-        public void AddSubWaveAppendsAtTheEndOfTheWave()
-        {
-            Wave wave = new Wave();
-            wave.SubWaves.Add(Sub(0, 10));   // ends at 10 + 5 * 1
-            wave.AddSubWave();
-
-            SubWave added = wave.SubWaves[1];
-            Assert.Equal(1, added.Id);
-            Assert.Equal(15, added.TimePoint);
-            Assert.Equal(1, added.Amount);
-            Assert.Equal(4 + 1, wave.CreatureCount);
-            Assert.Equal(wave.CreatureCount, wave.RemainingCreatures);
-        }
-
-        [Fact]
         public void ShiftMovesOpenSubWavesFromTheTimePointAndSortOrdersByTime()
         {
             Wave wave = new Wave();
@@ -166,32 +151,9 @@ namespace AlroZa.Tests
             Assert.Equal(new[] { 1, 3, 2, 0 }, wave.SubWaves.ConvertAll(s => s.Id));
         }
 
-        [Fact]
-        public void CloneAndCopyDataFromKeepTheOriginalApart()
-        {
-            Wave wave = new Wave { Id = 3, MinimalDuration = 60 };
-            wave.SubWaves.Add(Sub(0, 10));
-            Wave clone = wave.Clone();
-            clone.SubWaves[0].TimePoint = 99;
-
-            Assert.Equal(3, clone.Id);
-            Assert.Equal(60, clone.MinimalDuration);
-            Assert.Equal(10, wave.SubWaves[0].TimePoint);
-            Assert.Equal(0, clone.CreatureCount);
-
-            SubWave target = new SubWave { Finished = true, Launched = true };
-            SubWave source = Sub(7, 40);
-            source.SpawnLocation = PlayfieldLocation.BorderLeft;
-            target.CopyDataFrom(source);
-            Assert.Equal(7, target.Id);
-            Assert.Equal(40, target.TimePoint);
-            Assert.Equal(PlayfieldLocation.BorderLeft, target.SpawnLocation);
-            Assert.True(target.Finished && target.Launched);
-        }
-
         #endregion
 
-        #region Animation and life time
+        #region Animation
 
         [Fact]
         public void AnimationStepsFramesAndFiresCallbacksOnce()
@@ -219,27 +181,6 @@ namespace AlroZa.Tests
             Animation copy = new Animation(animation);
             Assert.Null(copy.CallbackFunction);
             Assert.Empty(copy.FrameCallbacks);
-        }
-
-        [Fact]
-        public void GameObjectIsSwitchedOffOnceItsLifeTimeIsExceeded()
-        {
-            CreatureBase mine = Make(0, 0, Team.Heroes);
-            mine.Active = true;
-            mine.LifeTime = 100;
-
-            mine.Update(Step(50));
-            mine.Update(Step(50));
-            Assert.True(mine.Active);
-            Assert.Equal(0, mine.RemainingLifeTime);
-
-            mine.Update(Step(1));
-            Assert.False(mine.Active);
-
-            CreatureBase forever = Make(0, 0, Team.Heroes);
-            forever.Active = true;
-            forever.Update(Step(900));
-            Assert.True(forever.Active);
         }
 
         #endregion

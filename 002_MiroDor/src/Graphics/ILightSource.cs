@@ -1,4 +1,5 @@
 
+using MiroDor.Graphics;
 using Microsoft.Xna.Framework;
 
 namespace MiroDor.Graphics

@@ -553,9 +553,9 @@ namespace AlroZa.Creatures
             }
 
             // escaped?
-            if (this.state_ == CreatureState.Escaped || this.state_ == CreatureState.Escaped)
+            if (this.state_ == CreatureState.Escaped)
             {
-                // An escaped or despawning creature is switched off and marked Dying in the same
+                // An escaped creature is switched off and marked Dying in the same
                 // frame. Base.Update is skipped from now on, and later updates return at the top.
                 this.active_ = false;
                 this.state_ = CreatureState.Dying;
@@ -790,7 +790,7 @@ namespace AlroZa.Creatures
 
                 this.state_ = CreatureState.Casting;
                 // The state goes to Casting first, so CanCastSpecial and Attack refuse while the
-                // cast animation plays. The end callback returns the creature to Standing.
+                // cast animation plays. The end callback returns the creature to Idle.
                 this.Animation.CloneFrom(AnimationLoader.GetAnimationModel(this.AnimationProfile.SpecialAnimation));
 
                 // the callback will make the creature "fire" the special stuff
@@ -1209,7 +1209,7 @@ namespace AlroZa.Creatures
                 this.state_ = CreatureState.Spawning;
                 // While spawning the creature does not block others and is drawn at order 0. The
                 // spawn animation's end callback in SetupAnimation restores both and switches to
-                // Standing.
+                // Idle.
                 this.isBlocking_ = false;
                 this.AnimationProfile.CurrentDrawOrder = 0;
 
@@ -1220,7 +1220,7 @@ namespace AlroZa.Creatures
             }
             else
             {
-                // Without a spawn animation the creature is immediately Standing. isBlocking_
+                // Without a spawn animation the creature is immediately Idle. isBlocking_
                 // keeps the true value set by the constructor.
                 this.state_ = CreatureState.Idle;
             }

@@ -123,7 +123,7 @@ namespace AlroZa.Creatures
         {
             // update the powerups, they run out at some point
             List<PowerUp> toRemove = new List<PowerUp>();
-            // Only non-Normal power-ups expire. They are gathered first so that removing them from
+            // Only non-Upgrade power-ups expire. They are gathered first so that removing them from
             // powerUps_ inside the loop doesn't break the enumeration.
             foreach (PowerUp powerUp in powerUps_.FindAll(p => p.Type != PowerUpType.Upgrade))
             {
@@ -378,7 +378,7 @@ namespace AlroZa.Creatures
         }
         
         /// <summary>
-        /// A Normal pickup loads the level after the highest one of that name already held. Lower
+        /// An Upgrade pickup loads the level after the highest one of that name already held. Lower
         /// levels stay in the list and keep applying. When no next level exists, 750 points are
         /// awarded instead.
         /// </summary>

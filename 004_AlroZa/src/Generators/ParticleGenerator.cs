@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using ParticleEngine;
 
 namespace AlroZa.Generators
 {

@@ -5,6 +5,7 @@ using AlroZa.ScreenComponents;
 using Microsoft.Xna.Framework;
 using AlroZa.Creatures.Specials;
 using Microsoft.Xna.Framework.Audio;
+using MiroDor;
 
 namespace AlroZa.Generators
 {

@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework;
 
 using AlroZa.ScreenComponents;
 using AlroZa.Loader;
+using MiroDor;
 #endregion
 
 namespace AlroZa.Generators

@@ -4,6 +4,7 @@ using System.Linq;
 using TorteNor;
 using AlroZa.ScreenComponents;
 using AlroZa.Loader;
+using MiroDor;
 using Microsoft.Xna.Framework;
 
 namespace AlroZa.Generators

@@ -152,8 +152,8 @@ namespace AlroZa.Loader
             // Parse lighting data.
             Misc.Lighting.ReadDataFromXML(reader, creature);
 
-            // Every loaded creature starts Neutral. GetCreatureAsPlayer switches its Hero to
-            // Player.
+            // Every loaded creature starts in Team.None. GetCreatureAsPlayer switches its Hero to
+            // Team.Heroes.
             creature.Team = TorteNor.Team.None;
 
             creatures.Add(creature);

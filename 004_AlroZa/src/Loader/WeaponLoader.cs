@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using AlroZa.Creatures;
 using System.Xml;
+using MiroDor;
 using System.IO;
 
 namespace AlroZa.Loader

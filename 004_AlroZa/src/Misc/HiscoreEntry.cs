@@ -1,3 +1,4 @@
+using MiroDor;
 
 namespace AlroZa.Misc
 {

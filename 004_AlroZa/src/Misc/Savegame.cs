@@ -2,6 +2,7 @@
 using System.IO;
 using System.Xml.Serialization;
 using TorteNor.WaveControl;
+using EasyStorage;
 
 using MiroDor.Storage;
 #endregion

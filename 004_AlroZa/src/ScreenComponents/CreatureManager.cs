@@ -382,7 +382,7 @@ namespace AlroZa.ScreenComponents
         }
 
         /// <summary>
-        /// Heroes are not taken from the pool. They join creatures_ and the Good team directly.
+        /// Heroes are not taken from the pool. They join creatures_ and the Heroes team directly.
         /// </summary>
         public void AddHero(Hero hero)
         {

@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using ScreenManagement;
+using MiroDor;
 using MiroDor.Graphics;
 using AlroZa.Creatures;
 

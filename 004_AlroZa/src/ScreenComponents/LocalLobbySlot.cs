@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using TorteNor;
+using MiroDor;
 using MiroDor.Graphics;
 using ScreenManagement;
 using AlroZa.Creatures;
@@ -367,7 +368,7 @@ namespace AlroZa.ScreenComponents
 
         public void NextClass()
         {
-            // Priestess is the last class (3) and Bowmaster the first (0). The Math.Min and
+            // Priestess is the last class (3) and Gunner the first (0). The Math.Min and
             // Math.Max clamps keep the cast within that range.
             if (selectedClass_ != CharacterClass.Priestess)
             {

@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using TorteNor;
 using AlroZa.Loader;
+using MiroDor;
 
 namespace AlroZa.ScreenComponents
 {

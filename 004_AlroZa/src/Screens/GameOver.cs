@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ScreenManagement;
 using ScreenManagement.Services;
+using MiroDor;
 using MiroDor.Graphics;
 using TorteNor;
 using AlroZa.Creatures;

@@ -362,7 +362,7 @@ namespace AlroZa.Screens
         /// </summary>
         private static void SetupCrosshair(bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
-            // The crosshair shows only when a keyboard player's hero is not in state Weak7 and no
+            // The crosshair shows only when a keyboard player's hero is not in state Dead and no
             // other screen covers or has focus.
             bool keyboardIsControlling = false;
             // There are four player slots; an empty slot is null.

@@ -71,7 +71,7 @@ namespace AlroZa.Screens
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            // The resolution matrix lets every position use Constants.ScreenWidth and ScreenHeight
+            // The resolution matrix lets every position use Constants.ViewportWidth and ViewportHeight
             // whatever the window size.
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Resolution.GetTransformationMatrix());
 

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using ScreenManagement;
 using Microsoft.Xna.Framework.Audio;
+using MiroDor;
 using MiroDor.Graphics;
 using AlroZa.Creatures;
 using AlroZa.ScreenComponents;

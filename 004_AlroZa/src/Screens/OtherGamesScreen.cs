@@ -1,4 +1,5 @@
 using System;
+using MiroDor;
 using MiroDor.Graphics;
 using ScreenManagement;
 using Microsoft.Xna.Framework;

@@ -88,7 +88,7 @@ namespace AlroZa.Creatures.Controller
         {
             base.Update(gameTime);
             
-            // During knockback no mana is drained and no start or stop is detected, so fire_
+            // While the hero is Dead no mana is drained and no start or stop is detected, so fire_
             // carries over unchanged.
             if (ControllingCreature.State != CreatureState.Dead)
             {

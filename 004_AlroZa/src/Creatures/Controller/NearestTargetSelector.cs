@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using TorteNor;
 using AlroZa.Creatures;
+using MiroDor;
 
 namespace AlroZa.Creatures.Controller
 {

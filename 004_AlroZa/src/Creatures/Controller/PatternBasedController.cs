@@ -122,7 +122,7 @@ namespace AlroZa.Creatures.Controller
             }
             else
             {
-                // A stunned creature gets no new movement vector, so it keeps the last one.
+                // A Dying or Attacking creature gets no new movement vector, so it keeps the last one.
                 if (ControllingCreature.State != CreatureState.Dying && ControllingCreature.State != CreatureState.Attacking)
                 {
                     vectorToTarget.Normalize();

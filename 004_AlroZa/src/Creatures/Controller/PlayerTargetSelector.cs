@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using ScreenManagement;
 using TorteNor;
+using MiroDor;
 
 
 namespace AlroZa.Creatures.Controller

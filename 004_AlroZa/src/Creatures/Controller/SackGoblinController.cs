@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TorteNor;
 using MiroDor;
+using MiroDor.Graphics;
 using ScreenManagement;
 
 namespace AlroZa.Creatures.Controller

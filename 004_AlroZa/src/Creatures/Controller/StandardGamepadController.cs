@@ -4,6 +4,7 @@ using ScreenManagement;
 using ScreenManagement.Services;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using MiroDor;
 
 namespace AlroZa.Creatures.Controller
 {

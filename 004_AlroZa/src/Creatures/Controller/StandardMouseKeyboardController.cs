@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 
 using ScreenManagement;
+using MiroDor.Graphics;
 using TorteNor;
 
 

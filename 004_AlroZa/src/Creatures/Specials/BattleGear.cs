@@ -77,7 +77,7 @@ namespace AlroZa.Creatures.Specials
 
         public void PlaceExplosive(Vector2 position, TorteNor.CreatureBase source, short damage, short radius, short lifeTime, bool playPlacingSound, int soundId)
         {
-            // The bomb type defaults to StandardBomb.
+            // The bomb type defaults to HeroBomb.
             PlaceExplosive(position, source, damage, radius, lifeTime, playPlacingSound, soundId, Explosive.BombType.HeroBomb); 
         }
 

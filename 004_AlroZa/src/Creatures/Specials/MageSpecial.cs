@@ -4,6 +4,7 @@ using TorteNor;
 using Microsoft.Xna.Framework;
 
 using AlroZa.Creatures.Controller;
+using MiroDor;
 
 #endregion
 

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 using TorteNor;
+using MiroDor;
+using MiroDor.Graphics;
 
 
 
