@@ -135,6 +135,7 @@ namespace TorteNor
             {
                 currentFrame_ = FrameOffset;
             }
+            lastFrame_ = CurrentFrame;
 
             // Constant or temporary frame shift
             if (shiftDuration_ > TimeSpan.Zero)
@@ -144,7 +145,6 @@ namespace TorteNor
             }
 
             currentFrame_ += constantFrameShift_;
-            lastFrame_ = CurrentFrame;
         }
 
         public string GetCurrentFrameName()
@@ -165,14 +165,14 @@ namespace TorteNor
         {
             // Frames are laid out row by row using FrameSize. Example: a texture 100 wide with 20
             // × 20 frames holds 5 per row, so frame 7 sits at (40, 20).
-            int framesPerRow = (int)(texture.Width / FrameSize.X);
-            int verticalschift = (int)((frameNumber / framesPerRow) * FrameSize.Y);
-            int horizontalschift = (int)((frameNumber % framesPerRow) * FrameSize.X);
+            int framesPerRow = (int)(texture.Width / frameSize.X);
+            int verticalschift = (int)((frameNumber / framesPerRow) * frameSize.Y);
+            int horizontalschift = (int)((frameNumber % framesPerRow) * frameSize.X);
             return new Rectangle(
                     horizontalschift,
                     verticalschift,
-                    (int)FrameSize.X,
-                    (int)FrameSize.Y);
+                    (int)frameSize.X,
+                    (int)frameSize.Y);
         }
 
         private int constantFrameShift_;

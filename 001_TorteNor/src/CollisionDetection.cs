@@ -181,7 +181,7 @@ namespace TorteNor
             {
                 if (checkCenter)
                 {
-                    // The centre test skips the creature itself.
+                    // Both tests skip the creature itself.
                     if ((c != creature) && (boundingBox.Contains((int)c.Position.X, (int)c.Position.Y)))
                     {
                         return c;
@@ -191,7 +191,7 @@ namespace TorteNor
                 {
                     var targetBox = new Rectangle((int)c.Position.X - c.BoundingBox.Width / 2,
                         (int)c.Position.Y - c.BoundingBox.Height / 2, c.BoundingBox.Width, c.BoundingBox.Height);
-                    if (CheckRectangleIntersection(boundingBox, targetBox))
+                    if ((c != creature) && CheckRectangleIntersection(boundingBox, targetBox))
                         return c;
                 }
             }

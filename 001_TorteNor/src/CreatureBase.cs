@@ -185,7 +185,8 @@ namespace TorteNor
                     signedDiff = currAngle - targetAngle;
                 }
 
-                double turnAngle = Math.Abs(targetAngle - currAngle);
+                // The gap is measured the short way round, also across the ±π boundary.
+                double turnAngle = Math.Min(Math.Abs(targetAngle - currAngle), 2 * Math.PI - Math.Abs(targetAngle - currAngle));
 
                 // TurningSpeed is in radians per call. A smaller gap snaps straight to the target.
                 if (turnAngle < Attributes.TurningSpeed)

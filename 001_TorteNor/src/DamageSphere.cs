@@ -53,7 +53,8 @@ namespace TorteNor
                 DealDamage(c.Position, direction);
             }
 
-            if (Effects != null)
+            // The area overload adds its own particles.
+            if (Radius == 0 && Effects != null)
             {
                 // Particles are spawned at the sphere's own Position, not at the creature hit.
                 GameObject.ParticleMultiSystem.AddParticles(Effects, Position, Vector2.Zero);
@@ -116,7 +117,9 @@ namespace TorteNor
                 // damage the creature if the source is someone else than itself
                 if (Source != creaturesHit[i])
                 {
-                    float distance = (position - creaturesHit[i].Position).Length();
+                    // Capped at Radius, so a creature overlapping the square beyond the radius
+                    // gets no damage instead of a negative factor.
+                    float distance = Math.Min((position - creaturesHit[i].Position).Length(), Radius);
 
                     switch (DamageAttenuation)
                     {

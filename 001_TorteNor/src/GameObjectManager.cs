@@ -104,8 +104,9 @@ namespace TorteNor
         }
 
         /// <summary>
-        /// Both boxes are rebuilt from the current positions, so the result holds even if the
-        /// stored box coordinates have not been refreshed yet.
+        /// The other objects' boxes are rebuilt from their current positions and the checking box
+        /// around targetPosition, so the result holds even if the stored box coordinates have not
+        /// been refreshed yet.
         /// </summary>
         public GameObject GetCollidingGameObject(GameObject checkingObject, Vector2 targetPosition)
         {
@@ -126,8 +127,8 @@ namespace TorteNor
                     objectBox.Width = obj.BoundingBox.Width;
                     objectBox.Height = obj.BoundingBox.Height;
                     
-                    checkingBox.X = (int)checkingObject.Position.X - checkingObject.BoundingBox.Width / 2;
-                    checkingBox.Y = (int)checkingObject.Position.Y - checkingObject.BoundingBox.Height / 2;
+                    checkingBox.X = targetPoint.X - checkingObject.BoundingBox.Width / 2;
+                    checkingBox.Y = targetPoint.Y - checkingObject.BoundingBox.Height / 2;
                     checkingBox.Width = checkingObject.BoundingBox.Width;
                     checkingBox.Height = checkingObject.BoundingBox.Height;
 

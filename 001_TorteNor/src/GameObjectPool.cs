@@ -174,7 +174,7 @@ namespace TorteNor
                 }
                 if (updates_ == MaxUpdates)
                 {
-                    updateIndex_ = updates_;
+                    updateIndex_ = i + 1;
                     return;
                 }
             }

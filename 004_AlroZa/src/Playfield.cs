@@ -137,8 +137,8 @@ namespace AlroZa
 
 
         /// <summary>
-        /// Both flags use the same bounds: lower edges inclusive, upper edges exclusive. For
-        /// example, X 64 is inside but X 1936 is not.
+        /// Lower edges are inclusive and upper edges exclusive. inPlayerZone keeps PlayerMargin from
+        /// every edge, so X 64 is inside but X 1936 is not; onPlayfield spans the whole field.
         /// </summary>
         public static void CheckPosition(Vector2 position, out bool inPlayerZone, out bool onPlayfield)
         {
@@ -148,7 +148,7 @@ namespace AlroZa
             {
                 inPlayerZone = true;
             }
-            if ((position.X >= PlayerMargin) && (position.X < (Width - PlayerMargin)) && ((position.Y >= PlayerMargin) && (position.Y < (Height - PlayerMargin))))
+            if ((position.X >= 0) && (position.X < Width) && ((position.Y >= 0) && (position.Y < Height)))
             {
                 onPlayfield = true;
             }

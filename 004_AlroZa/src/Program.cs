@@ -36,7 +36,7 @@ namespace AlroZa
         /// </summary>
         private static void WriteErrorLog(Exception e)
         {
-            string path = @"d:\bpzllog.txt";
+            string path = Path.Combine(Path.GetTempPath(), "bpzllog.txt");
             if(File.Exists(path)) File.Delete(path);
             using (FileStream fs = File.Create(path))
             {

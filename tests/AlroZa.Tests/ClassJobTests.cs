@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using ScreenManagement;
@@ -35,12 +36,17 @@ namespace AlroZa.Tests
         public class Recorder : DispatchProxy
         {
             public static List<string> Particles = new List<string>();
+            public static int StoppedLoops;
 
             protected override object Invoke(MethodInfo targetMethod, object[] args)
             {
                 if (targetMethod.Name == "AddParticles" && args[0] is string)
                 {
                     Particles.Add((string)args[0]);
+                }
+                if (targetMethod.Name == "StopLoop")
+                {
+                    StoppedLoops++;
                 }
                 return targetMethod.ReturnType == typeof(bool) ? (object)false : null;
             }
@@ -60,6 +66,7 @@ namespace AlroZa.Tests
             BattleGear.ParticleMultiSystem = particles;
             Special.GameServices = LocalLobbySlot.GameServices = services;
             Recorder.Particles.Clear();
+            Recorder.StoppedLoops = 0;
 
             GameFixture.SetupPlayfield(sound, particles);
             // The viewport drawer sets it each frame; heroes are kept inside it.
@@ -137,6 +144,23 @@ namespace AlroZa.Tests
             Assert.Same(gun, hero.EquippedWeapon);
         }
 
+        [Fact]
+        public async Task FrenzyFindsADestinationWhenItsCenterIsDrivenFarAway()
+        {
+            Hero hero = StartMatch(CharacterClass.Gunner);
+            hero.Controller.HandleInput(Pad(Buttons.X));
+            Run(1000);
+            FrenzyController frenzy = Assert.IsType<FrenzyController>(hero.Controller);
+
+            // The hero stays in one corner while the stick drives the center to the other.
+            hero.Position = new Vector2(Playfield.PlayerMargin, Playfield.PlayerMargin);
+            frenzy.ChangePosition(Playfield.Width, -Playfield.Height);
+            hero.MovementBlocked = true;
+            GameTime gameTime = new GameTime(time_, TimeSpan.FromMilliseconds(16));
+            await Task.Run(() => frenzy.Update(gameTime)).WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.NotEqual(Vector2.Zero, hero.TargetMovementVector);
+        }
+
         [Theory]
         [InlineData(1, 1011, 7000, typeof(DecoyController))]
         [InlineData(2, 1012, 30000, typeof(MageTowerController))]
@@ -208,6 +232,104 @@ namespace AlroZa.Tests
             mage.Controller.HandleInput(Pad());
             Run(16);
             Assert.Empty(Recorder.Particles);
+        }
+
+        [Fact]
+        public void AMageKilledWhileFlamingStopsTheFlameSound()
+        {
+            Hero mage = StartMatch(CharacterClass.Mage);
+            for (int frame = 0; frame < 5; frame++)
+            {
+                mage.Controller.HandleInput(Pad(Buttons.A));
+                Run(16);
+            }
+            Assert.Equal(0, Recorder.StoppedLoops);
+
+            // GameplayScreen hands the input on to a dead hero's controller too.
+            mage.Kill();
+            Run(100);
+            Assert.Equal(CreatureState.Dead, mage.State);
+            mage.Controller.HandleInput(Pad(Buttons.A));
+            Assert.Equal(1, Recorder.StoppedLoops);
+        }
+
+        [Fact]
+        public void KillEndsAShieldedCreature()
+        {
+            Setup();
+            Creature zombie = Playfield.CreatureManager.CreateCreature(1, Team.Zombies, 1, 1, 1, new Vector2(1000, 700));
+            zombie.ShieldActive = true;
+            zombie.TakeDamage(null, 150, Vector2.Zero);
+            Assert.Equal(zombie.Attributes.MaxLife, zombie.Attributes.Life);
+
+            zombie.Kill();
+            Assert.Equal(CreatureState.Dying, zombie.State);
+        }
+
+        [Fact]
+        public void EnemiesFindNoTargetWhenNoHeroLivesAndTheFirstSlotIsEmpty()
+        {
+            Hero hero = StartMatch(CharacterClass.Gunner);
+            Creature zombie = Playfield.CreatureManager.CreateCreature(1, Team.Zombies, 1, 1, 1, hero.Position + new Vector2(300, 0));
+            Player[] players = PlayerState.Players;
+            try
+            {
+                PlayerState.Players = new[] { null, hero.Player, null, null };
+                hero.Attributes.Life = 0;
+                Assert.Null(new PlayerTargetSelector().SelectTarget(zombie));
+            }
+            finally
+            {
+                PlayerState.Players = players;
+            }
+        }
+
+        [Fact]
+        public void OverlordTurnsAtItsBaseSpeedAfterItsBoostsEnd()
+        {
+            Setup();
+            Creature overlord = Playfield.CreatureManager.CreateCreature(50, Team.Zombies, 1, 1, 1, new Vector2(1000, 700));
+            UndeadOverlordController controller = (UndeadOverlordController)overlord.Controller;
+            float turningSpeed = overlord.Attributes.TurningSpeed;
+
+            // A charge sets the turning speed outright while the close combat boost is on.
+            controller.StartCloseCombatBoost();
+            controller.StartSpeedBoost();
+            controller.StopSpeedBoost();
+            controller.StopCloseCombatBoost();
+            Assert.Equal(turningSpeed, overlord.Attributes.TurningSpeed);
+        }
+
+        [Fact]
+        public void SpawnedCreaturesGetLifeByPlayerCountAndTheirOwnDamage()
+        {
+            Setup();
+            SetSpawner spawner = new SetSpawner(new List<int> { 1 }, 1000);
+            Playfield.CreatureManager.AddSpawner(spawner);
+            ((ICreatureSpawner)spawner).SetNumberOfPlayers(2);
+            spawner.TriggerSpawn();
+
+            Creature template = CreatureLoader.GetCreature(1);
+            Creature spawned = (Creature)Assert.Single(Playfield.CreatureManager.TeamMembers[Team.Zombies]);
+            Assert.Equal(template.EquippedWeapon.BaseDamage, spawned.EquippedWeapon.BaseDamage);
+            Assert.Equal(2 * template.Attributes.MaxLife, spawned.Attributes.MaxLife);
+
+            // A creature without an animation gets one.
+            spawned.Animation = null;
+            spawned.SetupAnimation();
+            Assert.NotNull(spawned.Animation);
+        }
+
+        [Fact]
+        public void BlockingGearIsFoundWhereTheCreatureWouldMove()
+        {
+            Hero hero = StartMatch(CharacterClass.Gunner);
+            Vector2 place = hero.Position + new Vector2(200, 0);
+            Projectile stone = new Projectile { IsBlocking = true, BoundingBox = new Rectangle((int)place.X - 20, (int)place.Y - 20, 40, 40) };
+            Playfield.GameObjectManager.AddObject(stone, place);
+
+            Assert.Same(stone, Playfield.GameObjectManager.GetCollidingGameObject(hero, stone.Position));
+            Assert.Null(Playfield.GameObjectManager.GetCollidingGameObject(hero, hero.Position));
         }
 
         [Fact]

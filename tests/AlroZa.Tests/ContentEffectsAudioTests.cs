@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml.Linq;
@@ -52,6 +53,15 @@ namespace AlroZa.Tests
             sound.SetMusicVolume(0.5f);
             sound.SetSfxVolume(0.5f);
             sound.Update(new GameTime());
+
+            // Music muted after it has faded in fades out at once and stops.
+            sound.PlayMusic(music[0], true);
+            for (int i = 0; i < 200; i++)
+                sound.Update(new GameTime());
+            sound.SetMusicVolume(0);
+            sound.FadeOutMusic();
+            sound.Update(new GameTime());
+            Assert.Equal("Stop", typeof(SoundMaster).GetField("mode_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sound).ToString());
 
             // As in XNA, an unknown cue throws.
             Assert.Throws<ArgumentException>(() => sound.PlayMusic("no such cue", false));

@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
+using AlroZa.Misc;
 using ParticleEngine;
 using SpriteSheetRuntime;
 using Xunit;
@@ -107,6 +108,9 @@ namespace AlroZa.Tests
                 ParticleSystemSettings settings = content.Load<ParticleSystemSettings>("Graphics/Particles/AirSystems/" + system);
                 Assert.True(File.Exists(Path.Combine(ContentDir, settings.TextureName + ".xnb")), system);
             }
+
+            // The whole folder at once, keyed by asset name.
+            Assert.Contains("fogSystem", content.LoadContent<ParticleSystemSettings>("Graphics/Particles/AirSystems").Keys);
         }
 
         #endregion

@@ -57,6 +57,18 @@ namespace AlroZa.Tests
             }
             Press(menu, Buttons.X);
             Assert.Equal(2, Assert.Single(pattern.Waves).Id);
+
+            // A menu that no player controls takes X from any pad.
+            WaveSelectMenu open = new WaveSelectMenu(pattern, 'A');
+            new ScreenManager(null).AddScreen(open, null);
+            for (int i = 0; i < 3; i++)
+            {
+                Press(open, Keys.Down);
+            }
+            InputState padTwo = new InputState();
+            padTwo.CurrentGamePadStates[1] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, Buttons.X);
+            open.HandleInput(padTwo);
+            Assert.Empty(pattern.Waves);
         }
 
         [Fact]

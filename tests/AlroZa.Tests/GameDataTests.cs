@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using TorteNor;
@@ -139,6 +140,12 @@ namespace AlroZa.Tests
             Assert.True(PowerUpLoader.GetPowerUpByName("Shield", 1, "", "").Invincibility);
             Assert.NotNull(PowerUpLoader.GetPowerUpByName("Frenzy", 1, "Gunner", "Spile Gun"));
             Assert.True(PowerUpLoader.GetPowerUpByName("Galaxyfire", 1, "Mage", "Fireball").Galaxyfire);
+
+            // A magnetic definition stays magnetic in each of its levels.
+            PowerUpLoader.Load(XmlReader.Create(new StringReader("<PowerUps><Powerup id=\"90\" name=\"Magnet\" magnetic=\"true\" "
+                + "target=\"character\" type=\"consumable\" modifier=\"add\" animationId=\"41\" color=\"1,1,1\" intensity=\"60\">"
+                + "<Level id=\"1\"><points>5</points></Level></Powerup></PowerUps>")));
+            Assert.IsType<MagneticPowerUp>(PowerUpLoader.GetPowerUpByName("Magnet", 1, "Gunner", "Spile Gun"));
         }
 
         [Fact]

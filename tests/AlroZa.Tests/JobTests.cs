@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using AlroZa.Creatures;
 using AlroZa.Creatures.Spawner;
@@ -34,9 +35,34 @@ namespace AlroZa.Tests
             public bool Cleared { get { return IsCurrentWaveCleared(); } }
         }
 
+        /// <summary>
+        /// Lets a test end the running wave.
+        /// </summary>
+        private class Survival : SurvivalControl
+        {
+            public void FinishWave()
+            {
+                mode_ = Mode.WaveFinished;
+            }
+        }
+
         private static GameTime Step(double seconds)
         {
             return new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(seconds));
+        }
+
+        /// <summary>
+        /// A one-player wave of one subwave of creature 1, handed to the creature manager.
+        /// </summary>
+        private static SingleWaveController StartWave(int timePoint, int amount)
+        {
+            Wave wave = new Wave { Id = 1, MinimalDuration = 40 };
+            wave.SubWaves.Add(new SubWave { Id = 0, TimePoint = timePoint, Amount = amount, Repetitions = 0, Interval = 5, CreatureId = 1, CreatureLevel = 1 });
+            SingleWaveController spawner = new SingleWaveController();
+            spawner.SetNumberOfPlayers(1);
+            spawner.Initialize(wave);
+            Playfield.CreatureManager.AddSpawner(spawner);
+            return spawner;
         }
 
         #endregion
@@ -45,12 +71,7 @@ namespace AlroZa.Tests
         public void AWaveClearsOnlyWhenItsSpawnedZombiesAreKilled()
         {
             GameFixture.SetupPlayfield();
-            Wave wave = new Wave { Id = 1, MinimalDuration = 40 };
-            wave.SubWaves.Add(new SubWave { Id = 0, TimePoint = 1, Amount = 2, Repetitions = 0, Interval = 5, CreatureId = 1, CreatureLevel = 1 });
-            SingleWaveController spawner = new SingleWaveController();
-            spawner.SetNumberOfPlayers(1);
-            spawner.Initialize(wave);
-            Playfield.CreatureManager.AddSpawner(spawner);
+            SingleWaveController spawner = StartWave(1, 2);
             Waves control = new Waves { WaveController = spawner };
 
             // Nothing spawned yet: an empty field does not clear the wave.
@@ -69,6 +90,35 @@ namespace AlroZa.Tests
             }
             Playfield.CreatureManager.Update(Step(1));
             Assert.True(control.Cleared);
+        }
+
+        [Fact]
+        public async Task AWaveStillSpawnsOnACrowdedField()
+        {
+            GameFixture.SetupPlayfield();
+            Creature giant = Playfield.CreatureManager.CreateCreature(1, Team.Zombies, 1, 1, 1, new Vector2(1000, 700));
+            giant.BoundingBox = new Rectangle(-1000, -1000, Playfield.Width + 2000, Playfield.Height + 2000);
+            StartWave(0, 1);
+
+            await Task.Run(() => Playfield.CreatureManager.Update(Step(0.5))).WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.Equal(2, Playfield.CreatureManager.TeamMembers[Team.Zombies].Count);
+        }
+
+        [Fact]
+        public void SurvivalPausesBeforeEveryWave()
+        {
+            Survival control = new Survival();
+            control.FinishWave();
+            control.Update(Step(0.016));
+            control.Update(Step(0.016));
+            control.Update(Step(1));
+            Assert.Equal(WaveControlBase.Mode.Pausing, control.CurrentMode);
+
+            // The field's edge lies outside the heroes' zone but on the playfield.
+            bool inPlayerZone, onPlayfield;
+            Playfield.CheckPosition(new Vector2(30, 700), out inPlayerZone, out onPlayfield);
+            Assert.False(inPlayerZone);
+            Assert.True(onPlayfield);
         }
 
         [Fact]
@@ -106,6 +156,13 @@ namespace AlroZa.Tests
                 HiscoreEntry entry = Savegame.LoadData<HiscoresSet>("hiscores.dat").GetHiscoreList("Classic Mode").Entries[1];
                 Assert.Equal(("Pia", "Gunner", 9500), (entry.PlayerName, entry.ClassName, entry.Score));
                 Assert.Contains(1, Savegame.LoadData<GameSettings>("settings.xml").UnlockIndexes);
+
+                // The results can be left once two seconds have passed, in whatever steps.
+                for (int i = 0; i < 125; i++)
+                {
+                    screen.Update(Step(0.016), false, false);
+                }
+                Assert.True((bool)typeof(GameOver).GetField("canQuitScreen_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen));
             }
             finally
             {

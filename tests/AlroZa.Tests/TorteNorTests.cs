@@ -9,7 +9,9 @@ namespace AlroZa.Tests
 {
     /// <summary>
     /// Engine rules of TorteNor: collision queries, damage and death, wave editing and animation.
+    /// Runs with the playfield tests, since damage spheres read the static creature lists.
     /// </summary>
+    [Collection("Playfield")]
     public class TorteNorTests
     {
         #region Helpers
@@ -81,6 +83,26 @@ namespace AlroZa.Tests
         }
 
         [Fact]
+        public void BoxQueriesSkipTheAskerAndLookAtTheTargetPosition()
+        {
+            CreatureBase asker = Make(0, 0, Team.Heroes);
+            CreatureBase other = Make(15, 0, Team.Zombies);
+            Assert.Same(other, new List<CreatureBase> { asker, other }.GetCreatureInBoundingBox(asker, false));
+
+            GameObjectPool<Projectile> pool = new GameObjectPool<Projectile>(2);
+            GameObjectManager<Projectile> manager = new GameObjectManager<Projectile>(pool, "sheet");
+            GameObject stone = pool.GetFreeObject();
+            stone.IsBlocking = true;
+            stone.BoundingBox = new Rectangle(0, 0, 20, 20);
+            GameObject mover = pool.GetFreeObject();
+            mover.Position = new Vector2(100, 0);
+            mover.BoundingBox = new Rectangle(0, 0, 20, 20);
+
+            Assert.Same(stone, manager.GetCollidingGameObject(mover, new Vector2(15, 0)));
+            Assert.Null(manager.GetCollidingGameObject(mover, new Vector2(100, 50)));
+        }
+
+        [Fact]
         public void PushAwayMovesMobileCreaturesInRangeByAFixedDistance()
         {
             CreatureBase near = Make(10, 0, Team.Zombies);
@@ -123,6 +145,22 @@ namespace AlroZa.Tests
             CreatureBase unowned = Make(0, 0, Team.Heroes);
             unowned.TakeDamage(null, 50, Vector2.Zero);
             Assert.Equal(CreatureState.Dying, unowned.State);
+        }
+
+        [Fact]
+        public void SquaredFalloffSparesCreaturesBeyondTheRadius()
+        {
+            // Both overlap the square area; only the first has its centre inside the radius.
+            CreatureBase inside = Make(50, 0, Team.Zombies);
+            CreatureBase beyond = Make(130, 0, Team.Zombies, 80);
+            inside.Attributes.Life = beyond.Attributes.Life = 1000;
+            GameObject.CreaturesAround = new List<CreatureBase> { inside, beyond };
+            DamageSphere sphere = new DamageSphere { Radius = 100, Damage = 100, DamageAttenuation = AttenuationType.Squared };
+
+            sphere.DealDamage(Vector2.Zero, Vector2.UnitX);
+
+            Assert.Equal(975f, inside.Attributes.Life);
+            Assert.Equal(1000f, beyond.Attributes.Life);
         }
 
         #endregion
@@ -181,6 +219,16 @@ namespace AlroZa.Tests
             Animation copy = new Animation(animation);
             Assert.Null(copy.CallbackFunction);
             Assert.Empty(copy.FrameCallbacks);
+
+            // A frame shift moves the drawn frame, not the frame the callback is keyed to.
+            Animation shifted = new Animation { FrameCount = 2, FrameDuration = 100 };
+            int shiftedHits = 0;
+            shifted.FrameCallbacks.Add(1, a => shiftedHits++);
+            shifted.SetConstantFrameShift(4);
+            shifted.Update(Step(150));
+            shifted.Update(Step(10));
+            Assert.Equal(5, shifted.CurrentFrame);
+            Assert.Equal(1, shiftedHits);
         }
 
         #endregion

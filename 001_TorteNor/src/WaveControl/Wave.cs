@@ -133,13 +133,13 @@ namespace TorteNor.WaveControl
                 delegate
                 (SubWave s1, SubWave s2)
                 {
-                    // Four-digit padding keeps string order equal to time order only for
-                    // timepoints 0 to 9999.
+                    // Four-digit padding keeps string order equal to time and Id order only for
+                    // timepoints and Ids 0 to 9999.
                     String time1 = s1.TimePoint.ToString("0000");
                     String time2 = s2.TimePoint.ToString("0000");
 
-                    String index1 = time1 + s1.Id.ToString();
-                    String index2 = time2 + s2.Id.ToString();
+                    String index1 = time1 + s1.Id.ToString("0000");
+                    String index2 = time2 + s2.Id.ToString("0000");
 
                     return index1.CompareTo(index2);
                 }

@@ -407,6 +407,8 @@ namespace AlroZa.Creatures
             this.AttackPattern = toClone.AttackPattern;
             this.EffectProfile = toClone.EffectProfile;
             this.IsBoss = toClone.IsBoss;
+            // A pooled creature freed while waiting off the playfield must not keep the flag.
+            this.IsOffPlayfield = toClone.IsOffPlayfield;
 
             // clone the equipment
             if (toClone.EquippedWeapon != null)
@@ -905,9 +907,10 @@ namespace AlroZa.Creatures
         /// </summary>
         public override void Kill()
         {
-            // Kill deals damage equal to the current life, with no source and a zero direction.
-            // Atan2(0, 0) yields 0, so the death effect angle is 0.
-            this.TakeDamage(null, (int)this.Attributes.Life, Vector2.Zero);
+            // Kill deals damage equal to the current life, plus what an active shield takes off,
+            // with no source and a zero direction. Atan2(0, 0) yields 0, so the death effect angle
+            // is 0.
+            this.TakeDamage(null, (int)Math.Ceiling(this.Attributes.Life) + (this.shieldActive_ ? 200 : 0), Vector2.Zero);
         }
 
         /// <summary>
@@ -1293,6 +1296,7 @@ namespace AlroZa.Creatures
         {
             if (this.Animation == null)
             {
+                this.Animation = new Animation();
                 this.Animation.CloneFrom(AnimationLoader.GetAnimationModel(this.AnimationProfile.IdleAnimation));
             }
 

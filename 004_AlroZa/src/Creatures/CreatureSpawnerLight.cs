@@ -72,7 +72,7 @@ namespace AlroZa.Creatures
         {
             for (int i = 0; i < 5; i++)
             {
-                Creature undead = Playfield.CreatureManager.CreateCreature(GetRandomUndeadId(), Team.Zombies, 1, 1f, numberOfPlayers_, Playfield.GetRandomBorderPosition());
+                Creature undead = Playfield.CreatureManager.CreateCreature(GetRandomUndeadId(), Team.Zombies, 1, numberOfPlayers_, 1f, Playfield.GetRandomBorderPosition());
 
                 // A failed creation ends the rest of the wave.
                 if (undead == null)

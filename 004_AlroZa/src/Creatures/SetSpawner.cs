@@ -70,7 +70,7 @@ namespace AlroZa.Creatures
 
         private void SpawnCreature()
         {
-            Creature creature = CreatureManager.CreateCreature(GetRandomUndeadId(), Team.Zombies, 1, 1.0f, numberOfPlayers_, Playfield.GetRandomBorderPosition());
+            Creature creature = CreatureManager.CreateCreature(GetRandomUndeadId(), Team.Zombies, 1, numberOfPlayers_, 1.0f, Playfield.GetRandomBorderPosition());
             // CreateCreature may return null. The spawn is then skipped, but Update still resets
             // the timer.
             if (creature == null) return;

@@ -169,8 +169,8 @@ namespace AlroZa.Creatures
         /// <summary>
         /// With ProjectileCount 2, each projectile moves 10 units to one side and a new one goes 10
         /// to the other. With 3, the original stays centred and two new ones go 15 units either
-        /// side. Other counts add nothing. If the pool runs dry, it returns before any new
-        /// projectile is added to the list.
+        /// side. Other counts add nothing. If the pool runs dry, the partners made so far are kept
+        /// and the remaining projectiles get none.
         /// </summary>
         private void MultiplyProjectiles(ref List<Projectile> projectiles)
         {
@@ -182,7 +182,7 @@ namespace AlroZa.Creatures
                 {
                     Projectile p = GetProjectile();
                     if (p == null)
-                        return;
+                        break;
 
                     p.Direction = toDo.Direction;
 
@@ -197,10 +197,13 @@ namespace AlroZa.Creatures
                 }
                 else if (ProjectileCount == 3)
                 {
+                    // Both partners or none, so no fetched projectile is left unplaced.
+                    if (Playfield.ProjectilePool.RemainingObjects < 2)
+                        break;
                     Projectile p1 = GetProjectile();
                     Projectile p2 = GetProjectile();
                     if (p1 == null || p2 == null)
-                        return;
+                        break;
 
                     p1.Direction = toDo.Direction;
                     p2.Direction = toDo.Direction;

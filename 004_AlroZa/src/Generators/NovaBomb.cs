@@ -33,7 +33,7 @@ namespace AlroZa.Generators
 
         public NovaBomb(Creature source)
         {
-            battleGear_ = new BattleGear(source_);
+            battleGear_ = new BattleGear(source);
             // The centre is copied once, so the rings stay where they started even if the source
             // moves.
             this.center_ = source.Position;

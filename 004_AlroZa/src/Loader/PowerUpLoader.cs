@@ -194,7 +194,7 @@ namespace AlroZa.Loader
                 // Each level starts as a copy of the signature, so id, name, target, type,
                 // modifier, duration, animation and light are shared by all levels. Only the stats
                 // from the Level element differ.
-                powerUp = new PowerUp(powerUpSignature);
+                powerUp = powerUpSignature is MagneticPowerUp ? new MagneticPowerUp((MagneticPowerUp)powerUpSignature) : new PowerUp(powerUpSignature);
                 // Level is a byte, so ids outside 0–255 throw an OverflowException.
                 powerUp.Level = Byte.Parse(reader.GetAttribute("id"));
                 ReadAttributes(ref powerUp, reader.ReadSubtree());
@@ -225,8 +225,8 @@ namespace AlroZa.Loader
                 {
                     attributeName = reader.Name;
                     // Moves from the element to its text node, whose Value the cases below parse.
-                    // Flag elements such as piercing count by their presence alone.
-                    reader.Read();
+                    // Flag elements such as piercing count by their presence alone and have no text.
+                    if (!reader.IsEmptyElement) reader.Read();
                     // Element names match case-insensitively. Unknown names, including the
                     // enclosing "level" element itself, are ignored.
                     switch (attributeName.ToLower())

@@ -68,7 +68,7 @@ namespace AlroZa.Misc
         public static Dictionary<string, T> LoadContent<T>(this ContentManager contentManager, string contentFolder)
         {
             // check if directory exists
-            DirectoryInfo dir = new DirectoryInfo(contentManager.RootDirectory + "\\"  + contentFolder);
+            DirectoryInfo dir = new DirectoryInfo(contentManager.RootDirectory + "/"  + contentFolder);
             // A missing folder throws. An empty folder returns an empty dictionary.
             if (!dir.Exists)
             {
@@ -88,7 +88,7 @@ namespace AlroZa.Misc
             foreach (FileInfo file in files)
             {
                 key = Path.GetFileNameWithoutExtension(file.Name);
-                assets[key] = contentManager.Load<T>(contentManager.RootDirectory + "/" + contentFolder + "/" + key);
+                assets[key] = contentManager.Load<T>(contentFolder + "/" + key);
             }
 
             return assets;

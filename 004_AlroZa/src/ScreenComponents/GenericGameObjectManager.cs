@@ -172,12 +172,15 @@ namespace AlroZa.ScreenComponents
         public GameObject GetCollidingGameObject(GameObject checkingObject, Vector2 targetPosition)
         {
             Point flyhorse = new Point((int)targetPosition.X, (int)targetPosition.Y);
+            // The checking object's box is centred on the target position.
+            Rectangle targetBox = new Rectangle(flyhorse.X - checkingObject.BoundingBox.Width / 2, flyhorse.Y - checkingObject.BoundingBox.Height / 2,
+                checkingObject.BoundingBox.Width, checkingObject.BoundingBox.Height);
             foreach (GameObject go in activeGameObjects_)
             {
                 // Returns the first blocking object in list order; checkingObject never matches
                 // itself.
                 if (go.IsBlocking && (go != checkingObject) && 
-                    CheckRectangleIntersection(go.BoundingBox, checkingObject.BoundingBox))
+                    CheckRectangleIntersection(go.BoundingBox, targetBox))
                 {
                     return go;
                 }

@@ -150,7 +150,7 @@ namespace AlroZa.ScreenComponents
       // Life is scaled against the fixed 1075 rather than MaxLife, so all heroes' bars share one
       // pixel scale. For example, 537.5 life fills half the texture width.
       float healthPerc = (float)life / 1075.0f;
-      MathHelper.Clamp( healthPerc,  0, 1.0f );
+      healthPerc = MathHelper.Clamp( healthPerc,  0, 1.0f );
 
       // Subtracting 3 keeps the fill off the right end-cap columns, which are drawn separately.
       Rectangle sourceRect = new Rectangle( 0, 0, (int)(healthBar_.Width * healthPerc) - 3, barHeight_ );
@@ -218,7 +218,7 @@ namespace AlroZa.ScreenComponents
       float mana = monitoredHero_.Attributes.Mana;
       // Assumes MaxMana is above zero.
       float manaPerc = (float)mana / manaMax; 
-      MathHelper.Clamp( manaPerc,  0, 1.0f );
+      manaPerc = MathHelper.Clamp( manaPerc,  0, 1.0f );
 
       // The mana sheet stacks 30 px rows, one per animation frame. The width is a 25 px lead-in
       // plus the scaled middle: a 250 px sheet at half mana shows 125 px.
@@ -306,6 +306,7 @@ namespace AlroZa.ScreenComponents
 
       if ( manaMaxedNotification_ )
       {
+        SetManaFlashAnimation();
         manabarAnimation_.CallbackFunction = SetManaIdleAnimation;
         // The flag is consumed here, so it never carries over into the next Update.
         manaMaxedNotification_ = false;

@@ -92,6 +92,8 @@ namespace AlroZa.ScreenComponents {
 
 			// Restores the default so later draws do not blend additively.
 			device.BlendState = BlendState.Opaque;
+			increaseStencilVal.Dispose();
+			decreaseStencilVal.Dispose();
 		}//Draw
 
 		/// <summary>

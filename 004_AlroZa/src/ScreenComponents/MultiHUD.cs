@@ -15,6 +15,7 @@ namespace AlroZa.ScreenComponents
     class MultiHUD : ScreenComponent
     {
         List<HUD> huds_ = new List<HUD>();
+        List<int> hudSlots_ = new List<int>();
         public static GameSettings GameSettings;
         public static bool DoDrawCrosshair = false;
 
@@ -40,6 +41,7 @@ namespace AlroZa.ScreenComponents
                 // Slots 2 and 3, the bottom row, are mirrored.
                 bool mirror = i > 1 ? true : false;
                 huds_.Add(new HUD(PlayerState.Players[i].ControllingHero, hudPositions_[i], mirror));
+                hudSlots_.Add(i);
             }
 
             foreach (HUD hud in huds_)
@@ -89,15 +91,15 @@ namespace AlroZa.ScreenComponents
 
         public override void Draw()
         {
-            // Positions are taken by index in huds_, not by player slot.
+            // Positions are taken by the player slot each HUD was made for.
             for (int i = 0; i < huds_.Count; i++)
             {
                 // Read every frame, so toggling it in the options applies at once.
                 if (GameSettings.TitleSafeHUD)
-                    huds_[i].TopLeft = safeHudPositions_[i];
+                    huds_[i].TopLeft = safeHudPositions_[hudSlots_[i]];
                 else
                 {
-                    huds_[i].TopLeft = hudPositions_[i];
+                    huds_[i].TopLeft = hudPositions_[hudSlots_[i]];
                 }
                 huds_[i].Draw();
             }

@@ -60,7 +60,7 @@ namespace AlroZa.ScreenComponents
             sb.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, null, null, null, null, Resolution.GetTransformationMatrix());
             string text;
 
-            if (currentWave_ > -1)
+            if (waveController_.ControllingWave != null)
             {
                 text = TimeSpanToString(timePassed_);
                 DrawCenteredText(smallFont_, "Wave #" + (currentWave_ + 1), new Vector2(640, 95), Color.White, Color.Black);
@@ -112,7 +112,7 @@ namespace AlroZa.ScreenComponents
                     }
                     break;
                 case Mode.WaveFinished:
-                    mode_ = Mode.Pausing;
+                    mode_ = Mode.Initializing;
                     break;
             }
             // blendTime_ starts at 3500, so alpha_ starts near 2 (3500 / 1750) and colours clamp

@@ -100,8 +100,8 @@ namespace AlroZa.ScreenComponents
             }
 
 
-            anticipatedDrawnAreaY = (int)MathHelper.Clamp(anticipatedDrawnAreaY, 0, Playfield.Height - resultHeight / 2);
-            anticipatedDrawnAreaX = (int)MathHelper.Clamp(anticipatedDrawnAreaX, 0, Playfield.Width - resultWidth / 2);
+            anticipatedDrawnAreaY = (int)MathHelper.Clamp(anticipatedDrawnAreaY, 0, Playfield.Height - resultHeight);
+            anticipatedDrawnAreaX = (int)MathHelper.Clamp(anticipatedDrawnAreaX, 0, Playfield.Width - resultWidth);
 
             // ViewportCenter gets the target center, not the interpolated one.
             GameState.ViewportCenter.X = targetCenter_.X;

@@ -158,7 +158,7 @@ namespace AlroZa.ScreenComponents
 
 
             // The wave label and timer appear only once a wave has started.
-            if (currentWave_ > -1)
+            if (waveController_.ControllingWave != null)
             {
                 string t2 = TimeSpanToString(waveController_.TimePassed);
                 DrawCenteredText(font_, "Wave #" + (currentWave_ + 1).ToString(), new Vector2(640, 95), Color.White, Color.Black);

@@ -53,6 +53,7 @@ namespace AlroZa.Screens
         public override void UnloadContent()
         {
             ContentManager.Unload();
+            backgroundPanel_.Dispose();
         }
 
 		public override void Update(GameTime gameTime, bool otherScreenHasFocus, 

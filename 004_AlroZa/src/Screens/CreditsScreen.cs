@@ -57,6 +57,12 @@ namespace AlroZa.Screens
 			backToMenuRectangle_ = new Rectangle(background_.Width-140, background_.Height-65, 50, 50);
 		}
 		
+		public override void UnloadContent()
+		{
+			base.UnloadContent();
+			panel_.Dispose();
+		}
+
 		public override void Draw(GameTime gameTime)
 		{		
 			base.Draw(gameTime);

@@ -196,7 +196,7 @@ namespace AlroZa.Screens
         }
 
         /// <summary>
-        /// Quitting is allowed only after the two-second countdown has passed zero, so a press made
+        /// Quitting is allowed only once the two-second countdown has reached zero, so a press made
         /// just as results appear does not leave the screen.
         /// </summary>
         private void UpdateResultDisplay(GameTime gameTime)
@@ -204,7 +204,7 @@ namespace AlroZa.Screens
             if (reactToInputCountDown_ > TimeSpan.Zero)
             {
                 reactToInputCountDown_ -= gameTime.ElapsedGameTime;
-                if (reactToInputCountDown_ < TimeSpan.Zero)
+                if (reactToInputCountDown_ <= TimeSpan.Zero)
                 {
                     canQuitScreen_ = true;
                 }

@@ -136,6 +136,18 @@ namespace AlroZa.Screens
 
         }
 
+        /// <summary>
+        /// The render targets are not loaded through the ContentManager, so they are disposed here.
+        /// </summary>
+        public override void UnloadContent()
+        {
+            base.UnloadContent();
+            groundRenderTarget_.Dispose();
+            playfieldRenderTarget_.Dispose();
+            lightMap_.Dispose();
+            finalImage_.Dispose();
+        }
+
 
 
         /// <summary>

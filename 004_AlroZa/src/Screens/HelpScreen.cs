@@ -269,7 +269,7 @@ namespace AlroZa.Screens
                     DontShowAgain();
                     return;
                 }
-                else if (rectB.Contains(mousePoint))
+                else if (mode_ != Mode.Normal && rectB.Contains(mousePoint))
                 {
                     ExitScreen();
                     return;

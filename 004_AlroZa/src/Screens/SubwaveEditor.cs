@@ -119,8 +119,9 @@ namespace AlroZa.Screens
         public override void UnloadContent()
 		{           
             // Releases everything loaded through this screen's ContentManager, including the
-            // sprite sheets and button textures.
+            // sprite sheets and button textures. The generated panel is disposed apart.
             ContentManager.Unload();
+            backgroundPanel_.Dispose();
 		}
 
         #endregion
@@ -366,7 +367,7 @@ namespace AlroZa.Screens
                     CreatureChanged();
                     break;
                 case 2: //Level
-                    ++subWaveClone_.CreatureLevel;
+                    subWaveClone_.CreatureLevel += amount;
                     break;
                 case 3: //Amount
                     subWaveClone_.Amount += amount;

@@ -210,7 +210,9 @@ namespace AlroZa.Sound
 					break;
 
 				case Mode.Fadeout:
-					musicVolume_ = Math.Max(0.0f, musicVolume_ - musicVolumeChangeStep_);
+					// Starts from no more than the current maximum, so a volume lowered meanwhile is
+					// not restored.
+					musicVolume_ = Math.Max(0.0f, Math.Min(musicVolume_, maxMusicVolume_) - musicVolumeChangeStep_);
 					if (musicVolume_ == 0.0f)
 						mode_ = Mode.Stop;
 					musicCategory_.SetVolume(musicVolume_);

@@ -64,18 +64,20 @@ namespace AlroZa.Creatures.Controller
                     break;
                 case Mode.FlyAround:
                     timeToAttack_ -= gameTime.ElapsedGameTime;
+                    // On the frame the attack starts, the bat still steers toward its old
+                    // destination. It retargets on the next Update. Steering comes first, so an
+                    // attack due on arrival wins over Idle.
+                    ReachDestination();
                     if (timeToAttack_ < TimeSpan.Zero)
                     {
                         mode_ = Mode.Attack;
                         // The timer is refilled when an attack starts, so the next FlyAround waits
-                        // 5 to 10 seconds.
+                        // 5 to 10 seconds. The border point is what the bat heads for if no hero
+                        // is there.
                         timeToAttack_ = new TimeSpan(0, 0, 0, BpRandom.GetRandomInteger(5, 10));
+                        destination_ = Playfield.GetRandomPosition(PlayfieldLocation.AnyBorder);
                         ControllingCreature.Moan();
                     }
-                        
-                    // On the frame the attack starts, the bat still steers toward its old
-                    // destination. It retargets on the next Update.
-                    ReachDestination();
                     break;
                 case Mode.Attack:
                     destination_ = SetCollisionCourse();
@@ -147,10 +149,11 @@ namespace AlroZa.Creatures.Controller
         {
             CreatureBase nearestHero = TargetSelector.SelectTarget(ControllingCreature);
 
-            // With no hero to chase, the bat heads for a random border position.
+            // With no hero to chase, the bat keeps heading for the border position chosen when the
+            // attack started.
             if (nearestHero == null)
             {
-                return Playfield.GetRandomPosition(PlayfieldLocation.AnyBorder);
+                return destination_;
             } 
             else
             {

@@ -47,6 +47,8 @@ namespace AlroZa.Creatures.Controller
                     // timeToSpawn_ starts at zero, so the first FlyAround update already spawns.
                     // After that the gap is 3 to 5 s.
                     timeToSpawn_ -= gameTime.ElapsedGameTime;
+                    // Steers first, so a spawn due on arrival wins over Idle.
+                    ReachDestination();
 
                     if (timeToSpawn_ < TimeSpan.Zero)
                     {
@@ -54,7 +56,6 @@ namespace AlroZa.Creatures.Controller
                         int mseconds = MiroDor.BpRandom.GetRandomInteger(3000, 5000);
                         timeToSpawn_ = new TimeSpan(0, 0, 0, 0, mseconds);
                     }
-                    ReachDestination();
                     break;
 
                 case Mode.SpawnBat:

@@ -181,9 +181,10 @@ namespace AlroZa.Creatures.Controller
         }
 
         /// <summary>
-        /// Lengths run from 25 to twice the radius from the creature's position. A point is
-        /// rejected if it lies more than radius from center or off the playfield. With radius 350,
-        /// lengths run from 25 to 700. The loop repeats until a point passes.
+        /// Lengths run from 25 to twice the radius from the center, so a point can pass however far
+        /// the creature has strayed. A point is rejected if it lies more than radius from center or
+        /// off the playfield. With radius 350, lengths run from 25 to 700. The loop repeats until a
+        /// point passes.
         /// </summary>
         private Vector2 ChooseRandomDestination2(Vector2 center, int radius)
         {
@@ -193,7 +194,7 @@ namespace AlroZa.Creatures.Controller
             {   // Choose random destination
                 direction = BpRandom.GetRandomUnitVector2();
                 int length = BpRandom.GetRandomInteger(25, radius * 2);
-                destination = ControllingCreature.Position + direction * length;
+                destination = center + direction * length;
 
                 difference = destination - center;
             } while (difference.Length() > radius || !DestinationOnPlayfield(destination, Playfield.PlayerMargin));

@@ -30,9 +30,14 @@ namespace AlroZa.Creatures.Controller
         public override void HandleInput(InputState input)
         {
             // This replaces the base input handling, so the guards are repeated here and
-            // HandleOtherInput is never called.
+            // HandleOtherInput is never called. A dead mage is no longer updated, so its flame is
+            // put out here, which ends the sound loop.
             if(ControllingCreature.State == CreatureState.Dead || ControllingCreature.Player == null)
+            {
+                fire_ = false;
+                FireInferno();
                 return;
+            }
 
             if(ControllingCreature.Player.XboxPlayerIndex == null)
                 return;
@@ -68,12 +73,12 @@ namespace AlroZa.Creatures.Controller
 
             PlayerIndex pIndex;
 
-            if(input.IsNewButtonPress(Buttons.LeftShoulder, null, out pIndex))
+            if(input.IsNewButtonPress(Buttons.LeftShoulder, xP, out pIndex))
             {
                 if(pIndex == xP)
                     hero.ActivateBooster();
             }
-            else if(input.IsNewButtonPress(Buttons.X, null, out pIndex))
+            else if(input.IsNewButtonPress(Buttons.X, xP, out pIndex))
             {
                 if(pIndex == xP)
                     hero.ActivateSpecial();

@@ -41,8 +41,14 @@ namespace AlroZa.Creatures.Controller
         /// <param name="input"></param>
         public override void HandleInput(InputState input)
         {
+            // A dead mage is no longer updated, so its flame is put out here, which ends the sound
+            // loop.
             if (ControllingCreature.State == CreatureState.Dead || ControllingCreature.Player == null)
+            {
+                fire_ = false;
+                FireInferno();
                 return;
+            }
 
             PlayerIndex? id = ControllingCreature.Player.XboxPlayerIndex;
             if (!id.HasValue)
@@ -88,8 +94,7 @@ namespace AlroZa.Creatures.Controller
         {
             base.Update(gameTime);
             
-            // While the hero is Dead no mana is drained and no start or stop is detected, so fire_
-            // carries over unchanged.
+            // While the hero is Dead no mana is drained here; HandleInput puts the flame out.
             if (ControllingCreature.State != CreatureState.Dead)
             {
                 FireInferno();

@@ -24,7 +24,7 @@ namespace AlroZa.Creatures.Controller
 
         /// <summary>
         /// Returns the living hero nearest to the creature, and on equal distance the lower slot
-        /// wins. If no hero is alive, slot 0's hero is returned.
+        /// wins. If no hero is alive, slot 0's hero is returned, or null when slot 0 is empty.
         /// </summary>
         public CreatureBase SelectTarget(Creature creature)
         {
@@ -47,7 +47,7 @@ namespace AlroZa.Creatures.Controller
                 }
             }
 
-            return PlayerState.Players[playerIndex].ControllingHero;
+            return PlayerState.Players[playerIndex]?.ControllingHero;
         }
     }
 }

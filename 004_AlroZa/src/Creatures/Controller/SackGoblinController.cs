@@ -87,7 +87,7 @@ namespace AlroZa.Creatures.Controller
                         timeStandAround_ -= gameTime.ElapsedGameTime;
                         if (timeStandAround_ < TimeSpan.Zero)
                         {
-                            mode_ = Mode.WalkAround;
+                            mode_ = Mode.Idle;
                         }
                         justStoodAround_ = true;
                         break;

@@ -77,23 +77,23 @@ namespace AlroZa.Creatures.Controller
                     ControllingCreature.Attack();
                 }
 
-                // Presses are read from all pads and then matched to this pad. Only the first
-                // branch that matches runs each frame.
-                if(input.IsNewButtonPress(Buttons.LeftShoulder, null, out pIndex))
+                // Presses are read from this pad alone, so another pad's press cannot hide one.
+                // Only the first branch that matches runs each frame.
+                if(input.IsNewButtonPress(Buttons.LeftShoulder, xP, out pIndex))
                 {
                     if(pIndex == xP)
                         hero.ActivateBooster();
                 }
-                else if(input.IsNewButtonPress(Buttons.A, null, out pIndex) ||
-                    input.IsNewButtonPress(Buttons.LeftTrigger, null, out pIndex))
+                else if(input.IsNewButtonPress(Buttons.A, xP, out pIndex) ||
+                    input.IsNewButtonPress(Buttons.LeftTrigger, xP, out pIndex))
                 {
                     if(pIndex == xP)
                         hero.FireSecondary();
                 }
-                else if(input.IsNewButtonPress(Buttons.B, null, out pIndex))
+                else if(input.IsNewButtonPress(Buttons.B, xP, out pIndex))
                 {
                 }
-                else if(input.IsNewButtonPress(Buttons.X, null, out pIndex) ||
+                else if(input.IsNewButtonPress(Buttons.X, xP, out pIndex) ||
                         input.IsNewKeyPress(Keys.Enter, null, out pIndex))
                 {
                     if(pIndex == xP)

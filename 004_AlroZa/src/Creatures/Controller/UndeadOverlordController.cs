@@ -443,9 +443,9 @@ namespace AlroZa.Creatures.Controller
 
 		public void StopCloseCombatBoost()
 		{
-			// UpdateBooster calls this only while the boost is active, so each subtraction pairs
-			// with one addition.
-			this.ControllingCreature.Attributes.TurningSpeed -= closeCombatTurnBoostValue_;
+			// ChooseTarget and the speed boost set the turning speed absolutely, so the speed the
+			// current mode uses is restored rather than the boost subtracted.
+			this.ControllingCreature.Attributes.TurningSpeed = this.speedBoostActive_ ? chargeTurningSpeed_ : this.baseTurningSpeed_;
 			this.ControllingCreature.EquippedWeapon.DamageSphere.Damage -= closeCombatDamageBoost_;
 
 			this.closeCombatBoostActive_ = false;

@@ -195,14 +195,19 @@ namespace AlroZa.Creatures.Spawner
                 Creature enemy = Playfield.CreatureManager.CreateCreature((int)subWave.CreatureId, Team.Zombies,
 			    						creatureLevel, effectiveHealthMultiplicator, damageMultiplier_, Playfield.GetRandomPosition(subWave.SpawnLocation));
 
+                // A failed creation ends the rest of the subwave.
+                if (enemy == null)
+                    return;
+
                 //Check if random position interferes with an existing creatureObject
                 CreatureBase collidingTarget = CollisionDetection.GetCreatureAtPosition(Playfield.CreatureManager.Creatures, enemy.Position);
 
                 //Pick new random positions until no existing creature is hit
-                while (collidingTarget != null)
+                int rerolls = 0;
+                while (collidingTarget != null && rerolls++ < 100)
                 {
-                    // Rerolls until GetCreatureAtPosition finds no creature at the new point, with
-                    // no limit on attempts.
+                    // Rerolls until GetCreatureAtPosition finds no creature at the new point, at
+                    // most 100 times; on a crowded field the last point is kept.
                     enemy.Position = Playfield.GetRandomPosition(subWave.SpawnLocation);
                     collidingTarget = CollisionDetection.GetCreatureAtPosition(Playfield.CreatureManager.Creatures, enemy.Position);
                 }

@@ -45,6 +45,7 @@ namespace AlroZa.ScreenComponents.Debugging
             spriteBatch.Draw(testTexture_, device.Viewport.Bounds, new Rectangle(-device.Viewport.Width, -device.Viewport.Height,
                 device.Viewport.Width * 3, device.Viewport.Height * 3), Color.White);
             spriteBatch.End();
+            sampler.Dispose();
         }
         #endregion
     }

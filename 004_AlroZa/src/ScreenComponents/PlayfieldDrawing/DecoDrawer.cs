@@ -98,7 +98,7 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
                     bool overlap = false;
 
                     //Define area for sprite
-                    Rectangle decoucedArea = new Rectangle((int)spritePosition.X - decoArea.Width / 2, (int)spritePosition.Y - decoArea.Height / 2, decoArea.Width, decoArea.Height);
+                    Rectangle decoucedArea = new Rectangle((int)spritePosition.X, (int)spritePosition.Y, decoArea.Width, decoArea.Height);
 
                     //check for every pevious decoration
                     foreach (Rectangle existingDecoArea in drawnAreas)

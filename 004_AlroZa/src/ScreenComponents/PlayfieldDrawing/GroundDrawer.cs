@@ -466,7 +466,7 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 				case 108:
 				case 109:
 				case 237:
-				case 269:
+				case 205:
 				case 201:
 				case 233:
 				case 236:
@@ -507,6 +507,7 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 				case 142:
 				case 170:
 				case 138:
+				case 174:
 				case 139:
 				case 143:
 				case 171:
@@ -514,10 +515,10 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 					return 5;
 				default:
 					List<int> spriteIds13 = new List<int>() { 88, 89, 92, 93, 120, 121, 124, 125, 153, 216, 217, 220, 221, 248, 249, 252, 253 };
-					List<int> spriteIds14 = new List<int>() { 74, 75, 78, 79, 106, 107, 110, 111, 203, 206, 207, 224, 234, 235, 238, 239 };
-					List<int> spriteIds11 = new List<int>() { 26, 27, 30, 31, 59, 60, 62, 63, 155, 156, 158, 159, 187, 190, 191, 192, 196 };
-					List<int> spriteIds12 = new List<int>() { 82, 83, 86, 87, 114, 115, 118, 119, 210, 211, 214, 215, 219, 242, 243, 246, 247 };
-					List<int> spriteIds15 = new List<int>() { 90, 91, 94, 95, 122, 123, 126, 127, 222, 223, 250, 251, 254, 255 };
+					List<int> spriteIds14 = new List<int>() { 74, 75, 78, 79, 106, 107, 110, 111, 202, 203, 206, 207, 224, 234, 235, 238, 239 };
+					List<int> spriteIds11 = new List<int>() { 26, 27, 30, 31, 58, 59, 60, 62, 63, 154, 155, 156, 158, 159, 186, 187, 190, 191, 192, 196 };
+					List<int> spriteIds12 = new List<int>() { 82, 83, 86, 87, 114, 115, 118, 119, 210, 211, 214, 215, 242, 243, 246, 247 };
+					List<int> spriteIds15 = new List<int>() { 90, 91, 94, 95, 122, 123, 126, 127, 218, 219, 222, 223, 250, 251, 254, 255 };
 
 					// Switch cases win over these lists, and the lists are tried in this order, so
 					// a sum listed twice takes the first match.

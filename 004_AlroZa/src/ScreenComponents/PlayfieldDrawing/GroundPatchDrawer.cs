@@ -163,9 +163,9 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 
           // A cell flanked on both sides by the same kind of non-base ground takes that type, with
           // horizontal pairs checked first.
-          if ( countH > 1 )
+          if ( countH > 1 && groundTiles_[x-1][y] == groundTiles_[x+1][y] )
             groundTiles_[x][y] = neighborH;
-          else if ( countV > 1 )
+          else if ( countV > 1 && groundTiles_[x][y-1] == groundTiles_[x][y+1] )
             groundTiles_[x][y] = neighborV;
         }
       }

@@ -112,8 +112,7 @@ namespace AlroZa.Screens.Menus
             }
 
             // Only one of the actions below runs per frame, checked in this order, so left and
-            // right win over select. The X, Y and shoulder checks pass playerIndex as IsMenuCancel
-            // last wrote it.
+            // right win over select.
             PlayerIndex playerIndex;
             // Accept or cancel the menu? We pass in our ControllingPlayer, which may
             // either be null (to accept input from any player) or a specific index.
@@ -139,16 +138,16 @@ namespace AlroZa.Screens.Menus
             {
                 OnCancel(playerIndex);
                 return;
-            } else if (input.IsNewButtonPress( Buttons.X, playerIndex)){
+            } else if (input.IsNewButtonPress(Buttons.X, ControllingPlayer, out playerIndex)){
                 OnActionX(selectedEntry_, playerIndex);
                 return;
-            } else if (input.IsNewButtonPress(Buttons.Y, playerIndex)){
+            } else if (input.IsNewButtonPress(Buttons.Y, ControllingPlayer, out playerIndex)){
                 OnActionY(selectedEntry_, playerIndex);
                 return;
-            } else if (input.IsNewButtonPress(Buttons.LeftShoulder, playerIndex)){
+            } else if (input.IsNewButtonPress(Buttons.LeftShoulder, ControllingPlayer, out playerIndex)){
                 OnActionLB(selectedEntry_, playerIndex);
                 return;
-            } else if (input.IsNewButtonPress(Buttons.RightShoulder, playerIndex)){
+            } else if (input.IsNewButtonPress(Buttons.RightShoulder, ControllingPlayer, out playerIndex)){
                 OnActionRB(selectedEntry_, playerIndex);
                 return;
             }

@@ -177,7 +177,10 @@ namespace AlroZa.Screens.Menus
             {
                 AlroZa.Misc.Savegame.SaveWavePattern(wavePattern_, this.patternToken_.ToString());
             }
-            catch { }
+            catch (Exception e)
+            {
+                ScreenManager.AddScreen(new MessageBoxScreen("Saving the wave pattern failed:\n" + e.Message), ControllingPlayer);
+            }
         }
 
         public override void Draw(GameTime gameTime)
