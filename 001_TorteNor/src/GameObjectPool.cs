@@ -84,7 +84,7 @@ namespace TorteNor
             // Since all game objects are not active, we add each instance to our free objects queue.
             for (int i = 0; i < maximalGameObjects_; i++)
             {
-                (objects_ as List<T>).Add(new T() as T);
+                objects_.Add(new T());
                 // Every instance is created up front and the pool never grows. All of them start
                 // out in the free queue.
                 freeObjects_.Enqueue(objects_[i]);
@@ -123,7 +123,7 @@ namespace TorteNor
 
             // LifeTime is reset to 0, meaning unlimited. Callers set the real life time after
             // taking the object.
-            return gameObject as T;
+            return gameObject;
         }
 
         /// <summary>
