@@ -171,12 +171,12 @@ namespace ScreenManagement
         {
             SpriteBatch spriteBatch = Parent.ScreenManager.SpriteBatch;
 
-            int height = (int)(font.MeasureString(text).X * scaling);
-            int width = (int)(font.MeasureString(text).Y * scaling);
+            int width = (int)(font.MeasureString(text).X * scaling);
+            int height = (int)(font.MeasureString(text).Y * scaling);
 
             // The origin is zero, so rotation turns about loc, the top-left corner, not the text
             // centre.
-            Vector2 loc = new Vector2(( posX - (height / 2)) , ( posY - (width / 2)));
+            Vector2 loc = new Vector2(( posX - (width / 2)) , ( posY - (height / 2)));
 
             spriteBatch.DrawString(font, text, loc, color, rotation, new Vector2(), scaling, SpriteEffects.None, 0);
         }
@@ -220,7 +220,7 @@ namespace ScreenManagement
                 spriteBatch.DrawString(font, s, new Vector2((int)(posX - (font.MeasureString(s).X / 2f) + 1f), (cur + 1f)), shadowColor);
                 spriteBatch.DrawString(font, s, new Vector2((int)(posX - (font.MeasureString(s).X / 2f)), cur), color);
 
-                cur += (int)(spacing + font.LineSpacing);
+                cur += spacing + font.LineSpacing;
             }
 
         }
