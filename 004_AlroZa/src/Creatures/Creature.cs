@@ -496,7 +496,7 @@ namespace AlroZa.Creatures
                 // The ready flag lasts at most the 7.5 s countdown set in RegainMana. It also
                 // drops as soon as mana falls below 80 % of MaxMana. With MaxMana 100 that is
                 // below 80.
-                if (this.specialReadyFlagCountdown_ < TimeSpan.Zero || this.Attributes.Mana < (this.Attributes.MaxMana * 0.8f))
+                if (this.specialReadyFlagCountdown_ < TimeSpan.Zero || this.Attributes.Mana < (this.Attributes.MaxMana * Constants.PercentageManaCostSpecial))
                 {
                     // enough time has passed or we do not have enough mana anymore
                     this.SpecialReadyFlag = false;
@@ -506,7 +506,7 @@ namespace AlroZa.Creatures
             // Dropping below the threshold re-arms the one-shot trigger. The next time RegainMana
             // crosses 80 % it raises SpecialReadyFlag again, so the flag is raised once per
             // crossing, not every frame spent above it.
-            if (this.Attributes.Mana < (this.Attributes.MaxMana * 0.8f))
+            if (this.Attributes.Mana < (this.Attributes.MaxMana * Constants.PercentageManaCostSpecial))
             {
                 this.setSpecialReadyFlag_ = true;
             }
@@ -540,7 +540,7 @@ namespace AlroZa.Creatures
 
             // The hit flash fades linearly over 300 ms from lastHitTimepoint_. 150 ms after a hit
             // gives 1.0 - 0.5 = 0.5, and from 300 ms on it stays at 0.
-            this.FlashPercentage = Math.Max(0.0, 1.0 - (time / 300.0));
+            this.FlashPercentage = Math.Max(0.0, 1.0 - (time / Constants.FlashTime));
 
             // that's simple...
             if (this.shieldActive_)
@@ -639,7 +639,7 @@ namespace AlroZa.Creatures
                         Creature pCreature = collidingObject as Creature;
                         if (pCreature != null)
                         {
-                            pCreature.TakeDamage(this, (int)this.EquippedWeapon.BaseDamage, orientation_);
+                            pCreature.TakeDamage(this, this.EquippedWeapon.BaseDamage, orientation_);
                         }
                     }
                     else if (this.Attributes.Flying == false)
@@ -764,7 +764,7 @@ namespace AlroZa.Creatures
             int forceToApply = (int)(1.5f * (1.0f / ratio));
 
             //// does the other object weight MORE than we do? 
-            if (ratio < 1.25f && !collidingGameObject.IsStationary)
+            if (ratio < Constants.MaxPushableSizeDifferenceFactor && !collidingGameObject.IsStationary)
             {
                 // push it away
                 collidingGameObject.PushTowards(this.targetMovementVector_, forceToApply);
@@ -818,7 +818,7 @@ namespace AlroZa.Creatures
         {
             // Casting needs a movement or standing state and at least 80 % of MaxMana, the same
             // threshold used by the ready flag.
-            return (this.state_ == CreatureState.Walking || this.state_ == CreatureState.Idle || this.state_ == CreatureState.Flying) && this.Attributes.Mana >= (this.Attributes.MaxMana * 0.8f);
+            return (this.state_ == CreatureState.Walking || this.state_ == CreatureState.Idle || this.state_ == CreatureState.Flying) && this.Attributes.Mana >= (this.Attributes.MaxMana * Constants.PercentageManaCostSpecial);
         }
 
         /// <summary>
@@ -832,7 +832,7 @@ namespace AlroZa.Creatures
                 this.Special.Trigger(this.position_, this.orientation_);
                 // Mana is spent only when the special actually fires at SpecialFrame, and only if
                 // a Special is set. With MaxMana 100 this subtracts 80 from 80 or more.
-                this.Attributes.Mana -= this.Attributes.MaxMana * 0.8f;
+                this.Attributes.Mana -= this.Attributes.MaxMana * Constants.PercentageManaCostSpecial;
             }
         }
 
@@ -910,7 +910,7 @@ namespace AlroZa.Creatures
             // Kill deals damage equal to the current life, plus what an active shield takes off,
             // with no source and a zero direction. Atan2(0, 0) yields 0, so the death effect angle
             // is 0.
-            this.TakeDamage(null, (int)Math.Ceiling(this.Attributes.Life) + (this.shieldActive_ ? 200 : 0), Vector2.Zero);
+            this.TakeDamage(null, (int)Math.Ceiling(this.Attributes.Life) + (this.shieldActive_ ? Constants.ShieldAbsorption : 0), Vector2.Zero);
         }
 
         /// <summary>
@@ -1044,7 +1044,7 @@ namespace AlroZa.Creatures
             {
                 // The shield subtracts a flat 200 before the base class applies the damage. A hit
                 // of 150 becomes -50 and is passed on unchanged, whatever its sign.
-                amount -= 200;
+                amount -= Constants.ShieldAbsorption;
             }
 
             base.TakeDamage(source, amount, direction);
@@ -1093,7 +1093,7 @@ namespace AlroZa.Creatures
             this.Attributes.Life = Math.Min(this.Attributes.Life, this.Attributes.MaxLife);
 
             // is energy OK again?
-            if (this.Attributes.Life > (0.25f * this.Attributes.MaxLife))
+            if (this.Attributes.Life > (Constants.HealthWarningUpperThreshold * this.Attributes.MaxLife))
             {
                 // The warning is cleared above 25 % of MaxLife, which is 50 for a MaxLife of 200.
                 // It is never set in this class.
@@ -1133,7 +1133,7 @@ namespace AlroZa.Creatures
                 this.Attributes.Mana = Math.Min(this.Attributes.Mana, this.Attributes.MaxMana);
 
                 // check whether a special flag needs to be set
-                if (this.Attributes.Mana >= (this.Attributes.MaxMana * 0.8f) && this.setSpecialReadyFlag_)
+                if (this.Attributes.Mana >= (this.Attributes.MaxMana * Constants.PercentageManaCostSpecial) && this.setSpecialReadyFlag_)
                 {
                     // Only the first regain that reaches 80 % while armed raises the flag. It
                     // disarms itself until mana dips below the threshold again in Update.
@@ -1141,7 +1141,7 @@ namespace AlroZa.Creatures
                     this.setSpecialReadyFlag_ = false;
 
                     // 7.5 seconds are left...
-                    this.specialReadyFlagCountdown_ = new TimeSpan(0, 0, 0, 0, 7500);
+                    this.specialReadyFlagCountdown_ = new TimeSpan(0, 0, 0, 0, Constants.SpecialReadyFlagSignalTime);
                 }
             }
         }
@@ -1251,7 +1251,7 @@ namespace AlroZa.Creatures
             else
             {
                 // nothing to drop here but maybe we can a have coin... or a heart, or mana...
-                if (BpRandom.GetRandomFloat() < 0.03f)
+                if (BpRandom.GetRandomFloat() < Constants.OrbDropProbability)
                 {
                     // Without a drop list there is a 3 % chance of one power-up picked from this
                     // fixed pair of signatures.
@@ -1324,12 +1324,12 @@ namespace AlroZa.Creatures
                 }
 
                 // the lower the speed, the longer the animation
-                float ratio = 0.6f / (this.Attributes.Speed * this.currentMovementVector_.Length());
+                float ratio = Constants.WalkingSpeedAnimationFactor / (this.Attributes.Speed * this.currentMovementVector_.Length());
                 // Frame duration is 750 * 0.6 / (Speed * movement length), with a floor of 100 ms.
                 // Speed 3 with a unit vector gives 450 / 3 = 150 ms. Speed 6 gives 75, which is
                 // raised to 100.
-                this.Animation.FrameDuration = (int)(750 * ratio);
-                this.Animation.FrameDuration = Math.Max(this.Animation.FrameDuration, 100);
+                this.Animation.FrameDuration = (int)(Constants.WalkingAnimationBaseDuration * ratio);
+                this.Animation.FrameDuration = Math.Max(this.Animation.FrameDuration, Constants.WalkingAnimationMinDuration);
             }
             else if (this.State == CreatureState.Spawning && this.Animation.Id != this.AnimationProfile.SpawnAnimation)
             {
@@ -1408,7 +1408,7 @@ namespace AlroZa.Creatures
             switch (controller)
             {
                 case ControllerType.Gamepad:
-                    this.Controller = this.Controller = new StandardGamepadController(this);
+                    this.Controller = new StandardGamepadController(this);
                     break;
 
                 case ControllerType.DirectMelee:

@@ -41,14 +41,14 @@ namespace AlroZa.Creatures
         {
             // A wave spawns once more than spawnFrequency_ seconds have passed. A wave at 4000 ms
             // allows the next one after 7000 ms.
-            bool timeltheeq = gameTime.TotalGameTime.TotalMilliseconds > lastSpawnTimepoint_ + spawnFrequency_ * 1000;
+            bool intervalElapsed = gameTime.TotalGameTime.TotalMilliseconds > lastSpawnTimepoint_ + spawnFrequency_ * 1000;
             // The timestamp is zero only before the first wave, so the first Update spawns
             // straight away.
             bool firstSpawn = lastSpawnTimepoint_ == 0;
-            bool timeSpawn = timeltheeq || firstSpawn;
+            bool timeSpawn = intervalElapsed || firstSpawn;
 
             // The cap is checked before a wave of five, so 99 creatures can grow to 104.
-            bool upperlimit = CreatureManager.Creatures.Count < 100;
+            bool upperlimit = CreatureManager.Creatures.Count < Constants.MaxCreatures;
             if (timeSpawn && upperlimit)
             {
                 SpawnCreatures();

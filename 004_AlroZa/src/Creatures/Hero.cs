@@ -23,7 +23,7 @@ namespace AlroZa.Creatures
         private PowerUp currentBooster_;
         private CharacterClass class_;
 
-        private TimeSpan DamageCooldown_ = TimeSpan.Zero;
+        private TimeSpan damageCooldown_ = TimeSpan.Zero;
 
         public List<PowerUp> PowerUps { get { return powerUps_;}}
         public PowerUp CurrentBooster { get { return currentBooster_; } set { currentBooster_ = value; } }
@@ -70,7 +70,7 @@ namespace AlroZa.Creatures
 
             // since mage can't destroy health globes, they are worthless for him,
             // thats why he has a litle mana at the beginning
-            Attributes.Mana = 0.3f * Attributes.MaxMana;
+            Attributes.Mana = Constants.StartupManaFraction * Attributes.MaxMana;
         }
 
         public override void Update(GameTime gameTime)
@@ -85,8 +85,8 @@ namespace AlroZa.Creatures
 
             // update the cool down for taking damage, need this for the heros, otherwise they
             // will take too much damage in very short time
-            if (DamageCooldown_ > TimeSpan.Zero){
-                DamageCooldown_ -= gameTime.ElapsedGameTime;
+            if (damageCooldown_ > TimeSpan.Zero){
+                damageCooldown_ -= gameTime.ElapsedGameTime;
             }
 
             // play that indicator
@@ -94,9 +94,9 @@ namespace AlroZa.Creatures
             {
                 // This cycles from 0 to 2 every 1/3 second. At 0.1 s it gives 3 % 10 / 5 = 0.6.
                 // Color clamps values above 1, so red is saturated for half of each cycle.
-                float b = (float)(gameTime.TotalGameTime.TotalSeconds * 30 % 10)/5;
+                float red = (float)(gameTime.TotalGameTime.TotalSeconds * 30 % 10)/5;
 
-                ColorTint = new Color(b, 0.5f, 0.5f);
+                ColorTint = new Color(red, 0.5f, 0.5f);
             }
             else
             {
@@ -108,13 +108,13 @@ namespace AlroZa.Creatures
         {
             if (Playfield.PowerUpManager != null)
             {
-                PowerUp pum = (PowerUp)Playfield.PowerUpManager.GetGameObject(Position, 35);
+                PowerUp powerUp = (PowerUp)Playfield.PowerUpManager.GetGameObject(Position, Constants.PowerUpPickupRange);
                          
                 // A freshly dropped power-up can't be taken until its TimeAlive exceeds 1000. It
                 // is removed from the field only when TakePowerUp reports success.
-                if (pum != null && pum.TimeAlive > 1000 &&  TakePowerUp(pum, true))
+                if (powerUp != null && powerUp.TimeAlive > Constants.PowerUpPickupLifeTime &&  TakePowerUp(powerUp, true))
                 {
-                    Playfield.PowerUpManager.RemoveObject(pum);
+                    Playfield.PowerUpManager.RemoveObject(powerUp);
                 }
             }
         }
@@ -301,12 +301,12 @@ namespace AlroZa.Creatures
             if (Class == CharacterClass.Gunner)
             {
                 // decrease size, duration and speed for gunner
-                if(DrainMana(10))
+                if(DrainMana(Constants.ManaCostExplosive))
                     BattleGear.PlaceExplosive(Position, this, 350, 250, 1000, true, 1);
             }
             else if (Class == CharacterClass.Rogue)
             {
-                if (DrainMana(10))
+                if (DrainMana(Constants.ManaCostSpikeTrap))
                     BattleGear.PlaceTrap(Position,this);
             }
         }
@@ -315,7 +315,7 @@ namespace AlroZa.Creatures
         {
             // Revives at 30% of MaxLife, truncated; MaxLife 250 gives 75. ScoreCounter must be
             // set.
-            Attributes.Life = (int)(Attributes.MaxLife * 0.3f);
+            Attributes.Life = (int)(Attributes.MaxLife * Constants.HeroReviveLifePercentage);
             state_ = CreatureState.Idle;
             Manager.AddHero(this);
             ScoreCounter.HeroRevived();
@@ -330,20 +330,20 @@ namespace AlroZa.Creatures
             if (State == CreatureState.Attacking)
             {
                 Vector2 v = TargetMovementVector;
-                // Normalizing a zero vector gives NaN. The checks below ignore s in that case.
+                // Normalizing a zero vector gives NaN. The checks below ignore sideways in that case.
                 v.Normalize();
                 float alpha = Vector2.Dot(Orientation, v);
 
                 // |dot| < 0.5 means aim and orientation differ by 60 to 120 degrees (for unit
                 // vectors), which picks frames 4 and 5. Otherwise frames 0 to 3 are used.
-                bool s = System.Math.Abs(alpha) < .5f;
+                bool sideways = System.Math.Abs(alpha) < .5f;
 
-                if (TargetMovementVector != Vector2.Zero && s)
+                if (TargetMovementVector != Vector2.Zero && sideways)
                 {
                     Animation.FrameCount = 2;
                     Animation.FrameOffset = 4;
                 }
-                else if (TargetMovementVector != Vector2.Zero && !s)
+                else if (TargetMovementVector != Vector2.Zero && !sideways)
                 {
                     Animation.FrameCount = 4;
                     Animation.FrameOffset = 0;
@@ -354,13 +354,13 @@ namespace AlroZa.Creatures
         public override void TakeDamage(CreatureBase source, int amount, Vector2 direction)
         {
             // if last damage is too recent, reduce it to 40%
-            if (DamageCooldown_ > TimeSpan.Zero)
-                amount = (int)(amount * .4f);
+            if (damageCooldown_ > TimeSpan.Zero)
+                amount = (int)(amount * Constants.DamageCooldownFactor);
 
-            DamageCooldown_ = TimeSpan.FromSeconds(.2);
+            damageCooldown_ = TimeSpan.FromSeconds(Constants.DamageCooldownDuration);
 
             // vibrate a bit
-            float f = amount * .5f;
+            float f = amount * Constants.DamageVibrationFactor;
 
             // Rumble is half of the reduced damage and only applies to gamepad players.
             if (Player.XboxPlayerIndex != null)
@@ -370,7 +370,7 @@ namespace AlroZa.Creatures
             base.TakeDamage(source, amount, direction);
 
             // play a sound when receiving a certain amount of health
-            if (Attributes.Life < Attributes.MaxLife * .2f && !LowHealthWarning)
+            if (Attributes.Life < Attributes.MaxLife * Constants.HealthWarningLowerThreshold && !LowHealthWarning)
             {
                 PlaySound("lowhealth", position_);
                 LowHealthWarning = true;
@@ -419,9 +419,8 @@ namespace AlroZa.Creatures
                     Playfield.TextDrawer.AddText("MAXED", Position + new Vector2(0, -10),  new Vector3(0, -1, 1), 500);
 
                     // award points
-                    const int pontos = 750;
-                    Playfield.TextDrawer.AddText(pontos.ToString(), Position + new Vector2(0, 10), new Vector3(0, 1, 1), 500);
-                    ScoreCounter.AddScore(pontos);
+                    Playfield.TextDrawer.AddText(Constants.MaxedUpgradePoints.ToString(), Position + new Vector2(0, 10), new Vector3(0, 1, 1), 500);
+                    ScoreCounter.AddScore(Constants.MaxedUpgradePoints);
 
                     success = true;
 

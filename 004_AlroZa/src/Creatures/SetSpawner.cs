@@ -42,7 +42,7 @@ namespace AlroZa.Creatures
             // Frequency is in seconds: 30 means 30000 ms. A zero timestamp makes the first update
             // spawn at once.
             bool spawnTimeElapsed = gameTime.TotalGameTime.TotalMilliseconds > lastSpawnTimepoint_ + spawnFrequency_ * 1000 || lastSpawnTimepoint_ == 0;
-            bool screenNotFull = CreatureManager.Creatures.Count < 100;
+            bool screenNotFull = CreatureManager.Creatures.Count < Constants.MaxCreatures;
 
             // When the arena is full the timestamp is left alone, so a spawn follows as soon as
             // the count drops below 100.

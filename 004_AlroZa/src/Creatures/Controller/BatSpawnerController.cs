@@ -82,19 +82,19 @@ namespace AlroZa.Creatures.Controller
 
         private void FlySomewhere()
         {
-            Vector2 destination;
+            Vector2 toDestination;
             // Retries until the point is at least 100 units away from the creature.
             do
             {
                 destination_ = Playfield.GetRandomPosition(100, 100);
-                destination = destination_ - ControllingCreature.Position;
-            } while (destination.Length() < 100);
+                toDestination = destination_ - ControllingCreature.Position;
+            } while (toDestination.Length() < 100);
 
             // Trips longer than 300 are cut to 50–100% of their length, e.g. 400 becomes 200–400.
-            if (destination.Length() > 300)
+            if (toDestination.Length() > 300)
             {
                 float percent = BpRandom.GetRandomFloat(0.5f, 1.0f);
-                destination_ = ControllingCreature.Position + (destination * percent);
+                destination_ = ControllingCreature.Position + (toDestination * percent);
             }
 
             mode_ = Mode.FlyAround;

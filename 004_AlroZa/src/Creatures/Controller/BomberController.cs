@@ -57,7 +57,7 @@ namespace AlroZa.Creatures.Controller
         #region update logic
         public void Update(GameTime gameTime)
         {
-            bool hitBorder;
+            bool destinationReached;
             int standTime;
 
             switch (mode_)
@@ -77,9 +77,9 @@ namespace AlroZa.Creatures.Controller
 
                     // Arrival counts within 5 units, since exact arrival is unlikely with stepped
                     // movement.
-                    hitBorder = (relativDistance.Length() < 5);
+                    destinationReached = (relativDistance.Length() < 5);
 
-                    if (hitBorder)
+                    if (destinationReached)
                     {
                         // Stand time is in milliseconds, so 2.5 to 4 seconds.
                         standTime = MiroDor.BpRandom.GetRandomInteger(2500, 4000);
@@ -127,9 +127,9 @@ namespace AlroZa.Creatures.Controller
                                                 ? currentTarget_.BoundingBox.Width 
                                                 : 0.75f * ControllingCreature.BoundingBox.Width;
 
-                    hitBorder = distanceToHit < allowedDistance;
+                    destinationReached = distanceToHit < allowedDistance;
 
-                    if (hitBorder)
+                    if (destinationReached)
                     {
                         // 500 ms fuse; the current position becomes the centre to shake around.
                         timeToExplode_ = new TimeSpan(0, 0, 0, 0, 500);

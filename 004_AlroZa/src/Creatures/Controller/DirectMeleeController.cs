@@ -70,7 +70,7 @@ namespace AlroZa.Creatures.Controller
         {
             // Reads the global GameState clock, not the gameTime passed to Update.
             bool targetIntervalPassed =
-                (GameState.GameTime.TotalGameTime.TotalMilliseconds - lastTargetSelect_) > 1500.0;
+                (GameState.GameTime.TotalGameTime.TotalMilliseconds - lastTargetSelect_) > Constants.TargetSelectionInterval;
             // Picks a new target when there is none, the current one is dead, or 1.5 s have
             // passed. This lets the creature switch to a closer or other player.
             if (currentTarget_ == null || currentTarget_.Attributes.Life <= 0 || targetIntervalPassed)

@@ -21,7 +21,7 @@ namespace AlroZa.Creatures.Controller
 
         Vector2 frenzyCenter_;
         Vector2 destination_, movingDirection_, escapeDestination_ = Vector2.Zero;
-        TimeSpan tpEndFrenzy, tpNextExplosiveDrop_;
+        TimeSpan tpEndFrenzy_, tpNextExplosiveDrop_;
 
 
         #endregion
@@ -42,9 +42,9 @@ namespace AlroZa.Creatures.Controller
         public void Initialize(GameTime gameTime)
         {            
             // The end time is fixed when the frenzy starts and does not move afterwards.
-            tpEndFrenzy = gameTime.TotalGameTime + Constants.FrenzyDuration;
+            tpEndFrenzy_ = gameTime.TotalGameTime + Constants.FrenzyDuration;
             frenzyCenter_ = ControllingCreature.Position;
-            destination_ = ChooseRandomDestination2(frenzyCenter_, 350);
+            destination_ = ChooseRandomDestinationAround(frenzyCenter_, Constants.FrenzyRadius);
 
             // The first drop is delayed by 0.4 s on top of the usual random gap.
             SetNextExplosiveDropTimepoint(gameTime.TotalGameTime + TimeSpan.FromSeconds(0.4));
@@ -59,7 +59,7 @@ namespace AlroZa.Creatures.Controller
             if (ControllingCreature.State == CreatureState.Dead)
                 return;
 
-            bool endFrenzy = this.tpEndFrenzy < gameTime.TotalGameTime;  
+            bool endFrenzy = this.tpEndFrenzy_ < gameTime.TotalGameTime;  
             bool dropNextExplosive = this.tpNextExplosiveDrop_ < gameTime.TotalGameTime;
 
             if (!endFrenzy)
@@ -93,7 +93,7 @@ namespace AlroZa.Creatures.Controller
             // is blocked. This keeps it from stalling against an obstacle.
             if (newDestinationChoosingNeeded)
             {
-                destination_ = ChooseRandomDestination2(frenzyCenter_, 350);
+                destination_ = ChooseRandomDestinationAround(frenzyCenter_, Constants.FrenzyRadius);
             }
            
             movingDirection_ = destination_ - ControllingCreature.Position;
@@ -186,7 +186,7 @@ namespace AlroZa.Creatures.Controller
         /// off the playfield. With radius 350, lengths run from 25 to 700. The loop repeats until a
         /// point passes.
         /// </summary>
-        private Vector2 ChooseRandomDestination2(Vector2 center, int radius)
+        private Vector2 ChooseRandomDestinationAround(Vector2 center, int radius)
         {
             Vector2 destination, direction, difference;
 
@@ -222,7 +222,7 @@ namespace AlroZa.Creatures.Controller
         private Vector2 GetOrientation(GameTime gameTime)
         {
             int selector = gameTime.TotalGameTime.Milliseconds * 2 % 1000;
-            double degree =  ((float)(selector) / 1000.0f) * Math.PI * 2;
+            double degree =  (selector / 1000.0f) * Math.PI * 2;
 
             float x = (float)Math.Sin(degree);
             float y = (float)Math.Cos(degree);

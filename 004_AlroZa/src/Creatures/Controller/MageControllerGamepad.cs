@@ -54,7 +54,7 @@ namespace AlroZa.Creatures.Controller
                 // More than 2.5 mana is needed to start or restart the flame, not to keep it
                 // going; DrainMana decides that.
                 if(! fire_
-                    && ControllingCreature.Attributes.Mana > 2.5f
+                    && ControllingCreature.Attributes.Mana > Constants.MinManaInferno
                     && ControllingCreature.State != CreatureState.Dead
                     )
                 {
@@ -101,7 +101,7 @@ namespace AlroZa.Creatures.Controller
 
             // The drain is 0.075 per update call, so the cost depends on the frame rate. When
             // DrainMana fails the flame stops until the mana is above 2.5 again.
-            if(fire_ && ControllingCreature.DrainMana(0.075f)) // manaconsumptionfactor
+            if(fire_ && ControllingCreature.DrainMana(Constants.ManaCostInferno)) // manaconsumptionfactor
             {
                 ((Hero)ControllingCreature).BattleGear.ThrowFlames();
             }

@@ -66,7 +66,7 @@ namespace AlroZa.Creatures.Controller
             // FireInferno's DrainMana fails, and releasing stops at once.
             if (mouseState.RightButton == ButtonState.Pressed)
             {
-                if (!fire_ && ControllingCreature.Attributes.Mana > 2.5f)
+                if (!fire_ && ControllingCreature.Attributes.Mana > Constants.MinManaInferno)
                 {
                     fire_ = true;
                 }
@@ -107,7 +107,7 @@ namespace AlroZa.Creatures.Controller
             bool fireStop = false;
             // Costs 0.075 mana per update, e.g. 4.5 per second at 60 updates a second. Running out
             // clears fire_.
-            if (fire_ && ControllingCreature.DrainMana(0.075f))
+            if (fire_ && ControllingCreature.DrainMana(Constants.ManaCostInferno))
             {
                 Hero hero = ControllingCreature as Hero;
                 hero.BattleGear.ThrowFlames();

@@ -30,7 +30,7 @@ namespace AlroZa.Creatures.Controller
         {
             int playerIndex = 0;
             float lenght = float.MaxValue;
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < Constants.MaxPlayers; ++i)
             {
                 if (null != PlayerState.Players[i] && null != PlayerState.Players[i].ControllingHero)
                 {

@@ -59,7 +59,7 @@ namespace AlroZa.Creatures.Controller
             {
                 // The index check makes only this hero's pad count. Because of short-circuiting,
                 // mana is drained only for that pad.
-                if (index == playerIndex && ControllingCreature.DrainMana(10))
+                if (index == playerIndex && ControllingCreature.DrainMana(Constants.ManaCostNova))
                 {
                     ControllingCreature.BattleGear.LaunchNova(ControllingCreature.Position, ControllingCreature, 10);
                     // A new cast within 75 ms restarts the delay, so only one follow-up nova

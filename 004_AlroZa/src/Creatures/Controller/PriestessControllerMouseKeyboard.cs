@@ -71,7 +71,7 @@ namespace AlroZa.Creatures.Controller
             // countdown.
             if (input.IsNewRightMouseButtonPress())
             {
-                if (ControllingCreature.DrainMana(10f))
+                if (ControllingCreature.DrainMana(Constants.ManaCostNova))
                 {
                     ControllingCreature.BattleGear.LaunchNova(ControllingCreature.Position, ControllingCreature, 10);
                     timeToSecondNova_ = new TimeSpan(0, 0, 0, 0, 75);

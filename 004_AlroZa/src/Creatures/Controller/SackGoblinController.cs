@@ -161,18 +161,18 @@ namespace AlroZa.Creatures.Controller
             // Rerolls until the target is at least 100 px away. A target farther than 300 px is
             // pulled in to 50 to 100% of the distance along the same line, never below 150 px. For
             // example, 400 px becomes 200 to 400 px.
-            Vector2 dorn;
+            Vector2 toDestination;
             do
             {
                 destination_ = Playfield.GetRandomPosition(400, 300);
-                dorn = destination_ - ControllingCreature.Position;
+                toDestination = destination_ - ControllingCreature.Position;
             }
-            while (dorn.Length() < 100);
+            while (toDestination.Length() < 100);
 
-            if (dorn.Length() > 300)
+            if (toDestination.Length() > 300)
             {
                 float f = BpRandom.GetRandomFloat(0.5f, 1);
-                destination_ = ControllingCreature.Position + dorn * f;
+                destination_ = ControllingCreature.Position + toDestination * f;
             }
         }
 

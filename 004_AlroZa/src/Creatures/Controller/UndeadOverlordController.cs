@@ -47,10 +47,7 @@ namespace AlroZa.Creatures.Controller
 		#endregion
 
 		#region private Attributes
-		/// <summary>
-		/// new Mode() is FarAway, the first value.
-		/// </summary>
-		private Mode mode_ = new Mode();
+		private Mode mode_ = Mode.FarAway;
 		private Vector2 destination_;
 		private Vector2 destinationDirection_;
 		private TimeSpan timeStandAround_;
@@ -63,7 +60,7 @@ namespace AlroZa.Creatures.Controller
 
 
 		private bool speedBoostActive_ = false;
-		private float speedBoostValue_ = new float();
+		private float speedBoostValue_ = 0f;
 		private float baseInertia_ = 0.96f;
 		private float inertia_ = 0.95f;
 
@@ -71,7 +68,7 @@ namespace AlroZa.Creatures.Controller
 		/// Cosine threshold: at 0.7, a target more than about 45.6 degrees off the heading ends a
 		/// charge.
 		/// </summary>
-		private float outOfSightSinus_ = 0.7f;
+		private float outOfSightCosine_ = 0.7f;
 
 		private bool closeCombatBoostActive_ = false;
 		private TimeSpan closeCombatBoostTimeRemaining_;
@@ -258,13 +255,12 @@ namespace AlroZa.Creatures.Controller
 		private bool TargetOutOfChargeRange()
 		{
 			Vector2 toTarget = currentTarget_.Position - ControllingCreature.Position;
-			toTarget.Length();
 			toTarget.Normalize();
 
 			bool outOfRange = false;
 
 			// For a unit orientation, this dot product is the cosine of the angle to the target.
-			if (Vector2.Dot(toTarget, ControllingCreature.Orientation) < outOfSightSinus_)
+			if (Vector2.Dot(toTarget, ControllingCreature.Orientation) < outOfSightCosine_)
 			{
 				outOfRange = true;
 			}
@@ -359,25 +355,25 @@ namespace AlroZa.Creatures.Controller
 					case CharacterClass.Gunner:
 						speedBoostValue_ = 3.25f;
 						inertiaBoostValue_ = 0.05f;
-						outOfSightSinus_ = 0.75f;
+						outOfSightCosine_ = 0.75f;
 						chanceSpecial_ = 0.8f;
 						break;
 					case CharacterClass.Rogue:
 						speedBoostValue_ = 5.00f;
 						inertiaBoostValue_ = 0.135f;
-						outOfSightSinus_ = 0.7f;
+						outOfSightCosine_ = 0.7f;
 						chanceSpecial_ = 0.5f;
 						break;
 					case CharacterClass.Mage:
 						speedBoostValue_ = 3.75f;
 						inertiaBoostValue_ = 0.060f;
-						outOfSightSinus_ = 0.7f;
+						outOfSightCosine_ = 0.7f;
 						chanceSpecial_ = 0.5f;
 						break;
 					case CharacterClass.Priestess:
 						speedBoostValue_ = 3.75f;
 						inertiaBoostValue_ = 0.060f;
-						outOfSightSinus_ = 0.7f;
+						outOfSightCosine_ = 0.7f;
 						chanceSpecial_ = 0.5f;
 						break;
 				}

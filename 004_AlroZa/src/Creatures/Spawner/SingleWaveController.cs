@@ -192,7 +192,7 @@ namespace AlroZa.Creatures.Spawner
             for (int i = 0; i < creatureAmount; i++)
 			{
                 //Instanciate creature
-                Creature enemy = Playfield.CreatureManager.CreateCreature((int)subWave.CreatureId, Team.Zombies,
+                Creature enemy = Playfield.CreatureManager.CreateCreature(subWave.CreatureId, Team.Zombies,
 			    						creatureLevel, effectiveHealthMultiplicator, damageMultiplier_, Playfield.GetRandomPosition(subWave.SpawnLocation));
 
                 // A failed creation ends the rest of the subwave.

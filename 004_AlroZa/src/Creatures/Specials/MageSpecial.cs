@@ -26,7 +26,7 @@ namespace AlroZa.Creatures.Specials
 				if (this.caster_.Minion != null)
 					this.caster_.Minion.Kill();
 
-				tower.LifeTime = 30000;
+				tower.LifeTime = Constants.MageTowerLifeTime;
 				tower.Orientation = Vector2.UnitY;
  				tower.Controller = new MageTowerController(tower);
 				tower.Controller.TargetSelector = new NearestTargetSelector();

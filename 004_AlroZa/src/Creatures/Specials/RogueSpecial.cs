@@ -32,7 +32,7 @@ namespace AlroZa.Creatures.Specials
                 if (caster_.Minion != null)
                     caster_.Minion.Kill();
 
-                cr.LifeTime = 7000;
+                cr.LifeTime = Constants.DecoyLifeTime;
                 cr.Master = caster_;
                 cr.ChangeOrientation(orientation);
                 caster_.Minion = cr;
