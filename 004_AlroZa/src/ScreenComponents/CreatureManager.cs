@@ -224,7 +224,7 @@ namespace AlroZa.ScreenComponents
 
                 // FlashPercentage 0.5 gives 25, so the circle is drawn at source size − 50 + 25.
                 // The origin (75, 75) is in source-rectangle pixels.
-                int flash = (int)((double)50 * c.FlashPercentage);
+                int flash = (int)(50 * c.FlashPercentage);
 
                 Rectangle circleDestRect = new Rectangle((int)c.Position.X, (int)c.Position.Y, circleSourceRect.Width - 50 + flash, circleSourceRect.Height - 50 + flash);
                 Vector2 circleOrigin = new Vector2(75, 75);
@@ -237,8 +237,8 @@ namespace AlroZa.ScreenComponents
         {
             SpriteBatch spriteBatch = Parent.ScreenManager.SpriteBatch;
 
-            string text2 = c.Animation.CurrentFrame.ToString("00");
-            spriteBatch.DrawString(font_, text2, c.Position, Color.Cyan);
+            string frameText = c.Animation.CurrentFrame.ToString("00");
+            spriteBatch.DrawString(font_, frameText, c.Position, Color.Cyan);
 
             DrawCenteredText(font_, "X", (int)c.Position.X, (int)c.Position.Y, Color.Magenta);
             DrawCenteredText(font_, c.State.ToString(), (int)c.Position.X, (int)c.Position.Y + 15, Color.Magenta);

@@ -171,9 +171,9 @@ namespace AlroZa.ScreenComponents
         /// <returns>The colliding GameObject or null if no collision detected</returns>
         public GameObject GetCollidingGameObject(GameObject checkingObject, Vector2 targetPosition)
         {
-            Point flyhorse = new Point((int)targetPosition.X, (int)targetPosition.Y);
+            Point targetPoint = new Point((int)targetPosition.X, (int)targetPosition.Y);
             // The checking object's box is centred on the target position.
-            Rectangle targetBox = new Rectangle(flyhorse.X - checkingObject.BoundingBox.Width / 2, flyhorse.Y - checkingObject.BoundingBox.Height / 2,
+            Rectangle targetBox = new Rectangle(targetPoint.X - checkingObject.BoundingBox.Width / 2, targetPoint.Y - checkingObject.BoundingBox.Height / 2,
                 checkingObject.BoundingBox.Width, checkingObject.BoundingBox.Height);
             foreach (GameObject go in activeGameObjects_)
             {

@@ -149,7 +149,7 @@ namespace AlroZa.ScreenComponents
       float life = monitoredHero_.Attributes.Life;
       // Life is scaled against the fixed 1075 rather than MaxLife, so all heroes' bars share one
       // pixel scale. For example, 537.5 life fills half the texture width.
-      float healthPerc = (float)life / 1075.0f;
+      float healthPerc = life / Constants.MaxOverallLife;
       healthPerc = MathHelper.Clamp( healthPerc,  0, 1.0f );
 
       // Subtracting 3 keeps the fill off the right end-cap columns, which are drawn separately.
@@ -162,7 +162,7 @@ namespace AlroZa.ScreenComponents
         // The cap sits after the 3 px left cap plus the stretched middle, matching the right edge
         // of the MaxLife background.
         sourceRect = new Rectangle( healthBar_.Width - 3, 0, 3, barHeight_ );
-        float maxLifePercent = (float)(monitoredHero_.Attributes.MaxLife) / 1075.0f;
+        float maxLifePercent = monitoredHero_.Attributes.MaxLife / Constants.MaxOverallLife;
         var maxDisplayWidth = ((int)(healthBar_.Width * maxLifePercent) - 6);
         int x = (int)(TopLeft.X + healthBarOffset_.X + maxDisplayWidth + 3);
         var r = new Rectangle( x, (int)(TopLeft.Y + healthBarOffset_.Y), sourceRect.Width, sourceRect.Height );
@@ -180,7 +180,7 @@ namespace AlroZa.ScreenComponents
       spriteBatch.Draw( healthBar_, TopLeft + healthBarOffset_, sourceRect, transparentWhite_ );
 
       sourceRect = new Rectangle( healthBar_.Width - 3, 2 * barHeight_, 3, barHeight_ );
-      float maxLifePercent = Constants.MaxCharacterLife[monitoredHero_.Class] / 1075.0f;
+      float maxLifePercent = Constants.MaxCharacterLife[monitoredHero_.Class] / (float)Constants.MaxOverallLife;
       var maxDisplayWidth = ((int)(healthBar_.Width * maxLifePercent) - 6);
       int x = (int)(TopLeft.X + healthBarOffset_.X + maxDisplayWidth + 3);
       var r = new Rectangle( x, (int)(TopLeft.Y + healthBarOffset_.Y), sourceRect.Width, sourceRect.Height );
@@ -199,7 +199,7 @@ namespace AlroZa.ScreenComponents
       spriteBatch.Draw( healthBar_, TopLeft + healthBarOffset_, sourceRect, transparentWhite_);
 
       sourceRect = new Rectangle( healthBar_.Width - 3, barHeight_, 3, barHeight_ );
-      float maxLifePercent = (float)(monitoredHero_.Attributes.MaxLife) / 1075.0f;
+      float maxLifePercent = monitoredHero_.Attributes.MaxLife / Constants.MaxOverallLife;
       var maxDisplayWidth = ((int)(healthBar_.Width * maxLifePercent) - 6);
       int x = (int)(TopLeft.X + healthBarOffset_.X + maxDisplayWidth + 3);
       var r = new Rectangle( x, (int)(TopLeft.Y + healthBarOffset_.Y), sourceRect.Width, sourceRect.Height );
@@ -217,7 +217,7 @@ namespace AlroZa.ScreenComponents
       float manaMax = monitoredHero_.Attributes.MaxMana;
       float mana = monitoredHero_.Attributes.Mana;
       // Assumes MaxMana is above zero.
-      float manaPerc = (float)mana / manaMax; 
+      float manaPerc = mana / manaMax; 
       manaPerc = MathHelper.Clamp( manaPerc,  0, 1.0f );
 
       // The mana sheet stacks 30 px rows, one per animation frame. The width is a 25 px lead-in
@@ -298,7 +298,7 @@ namespace AlroZa.ScreenComponents
 
       manabarAnimation_.Update( gameTime );
       // Mana counts as ready from 80% of MaxMana, not only when full.
-      manaMaxed_ = monitoredHero_.Attributes.Mana >= monitoredHero_.Attributes.MaxMana * 0.8f;
+      manaMaxed_ = monitoredHero_.Attributes.Mana >= monitoredHero_.Attributes.MaxMana * Constants.PercentageManaCostSpecial;
       // True on every update where mana rose while at or above the threshold. lastMana_ starts at
       // 0, so a hero already above the threshold triggers it on the first update.
       manaMaxedNotification_ = lastMana_ < monitoredHero_.Attributes.Mana && manaMaxed_;

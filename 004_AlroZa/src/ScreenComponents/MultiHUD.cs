@@ -34,7 +34,7 @@ namespace AlroZa.ScreenComponents
             CalculateHudPositions();
 
             // Empty slots are skipped, so the position in huds_ can differ from the player slot.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.MaxPlayers; i++)
             {
                 if (PlayerState.Players[i] == null)
                     continue;
@@ -69,8 +69,8 @@ namespace AlroZa.ScreenComponents
             // the normal right column at 1280 - 256 - 30 = 994.
             int hudWidth = portraits_.Width / 4;
 
-            hudPositions_ = new Vector2[4];
-            safeHudPositions_ = new Vector2[4];
+            hudPositions_ = new Vector2[Constants.MaxPlayers];
+            safeHudPositions_ = new Vector2[Constants.MaxPlayers];
 
             // The layout assumes a 1280x720 space. Title-safe positions keep 100 px from the sides
             // and 60 px from the bottom, against 30 and 27 otherwise.

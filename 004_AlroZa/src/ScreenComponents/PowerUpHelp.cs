@@ -31,7 +31,7 @@ namespace AlroZa.ScreenComponents
             BattleGear
         }
         #region Variables
-        private SpriteSheet puSprites;
+        private SpriteSheet puSprites_;
         private SpriteFont titleFont_, captionFont_, descriptionFont_;
         private Dictionary<TorteNor.PowerUp, string> upgradeInfo_, powerUpInfo_, battleGearInfo_, otherInfo_;
         #endregion
@@ -51,7 +51,7 @@ namespace AlroZa.ScreenComponents
         /// </summary>
         protected override void Load()
         {
-            puSprites = Parent.ContentManager.Load<SpriteSheet>(@"Graphics/Spritesheets/gameObjects");
+            puSprites_ = Parent.ContentManager.Load<SpriteSheet>(@"Graphics/Spritesheets/gameObjects");
             titleFont_ = Parent.ContentManager.Load<SpriteFont>(@"Fonts/nightshade22");
             captionFont_ = Parent.ContentManager.Load<SpriteFont>(@"Fonts/nightshade18");
             descriptionFont_ = Parent.ContentManager.Load<SpriteFont>(@"Fonts/nightshade15");
@@ -110,10 +110,10 @@ namespace AlroZa.ScreenComponents
             {
                 // The icon shows the power-up's current animation frame, which Update advances.
                 string animationName = p.Animation.GetCurrentFrameName();
-                Rectangle source = puSprites.SourceRectangle(animationName);
+                Rectangle source = puSprites_.SourceRectangle(animationName);
                 // An origin at half the frame size centres the icon on (topLeftX + 50, topLeftY +
                 // 50).
-                spriteBatch.Draw(puSprites.Texture, new Vector2(topLeftX + 50, topLeftY + 50), source, Color.White, 0,
+                spriteBatch.Draw(puSprites_.Texture, new Vector2(topLeftX + 50, topLeftY + 50), source, Color.White, 0,
                     new Vector2(source.Width / 2, source.Height / 2), 1, SpriteEffects.None, 0);
                 if (!puSet[p].Contains('\n'))
                 {

@@ -86,7 +86,7 @@ namespace AlroZa.ScreenComponents
             {
                 case Mode.Initializing:
                     // A 3 s pause comes before every wave, the first included.
-                    pauseTime_ = new TimeSpan(0, 0, 0, 0, 3000);
+                    pauseTime_ = new TimeSpan(0, 0, 0, 0, Constants.PauseBetweenWaves);
                     mode_ = Mode.Pausing;
                     break;
                 case Mode.Pausing:

@@ -90,8 +90,8 @@ namespace AlroZa.ScreenComponents
             if (CheckCameraSetup(currentCenter_, resultZoomFactor, anticipatedViewportWidth, anticipatedViewportHeight))
             {
                 CurrentZoomFactor = resultZoomFactor;
-                resultWidth = (int)(anticipatedViewportWidth);
-                resultHeight = (int)(anticipatedViewportHeight);
+                resultWidth = anticipatedViewportWidth;
+                resultHeight = anticipatedViewportHeight;
             }
             else
             {
@@ -117,21 +117,21 @@ namespace AlroZa.ScreenComponents
         /// True only when the whole view rectangle lies within 0..Playfield.Width and
         /// 0..Playfield.Height.
         /// </summary>
-        private bool CheckCameraSetup(Vector2 currentCenter_, float anticipatedZoomFactor, int anticipatedViewportWidth, int anticipatedViewportHeight)
+        private bool CheckCameraSetup(Vector2 center, float anticipatedZoomFactor, int anticipatedViewportWidth, int anticipatedViewportHeight)
         {
-            if (currentCenter_.X + anticipatedViewportWidth / 2 > Playfield.Width)
+            if (center.X + anticipatedViewportWidth / 2 > Playfield.Width)
             {
                 return false;
             }
-            if (currentCenter_.X - anticipatedViewportWidth / 2 < 0)
+            if (center.X - anticipatedViewportWidth / 2 < 0)
             {
                 return false;
             }
-            if (currentCenter_.Y + anticipatedViewportHeight / 2 > Playfield.Height)
+            if (center.Y + anticipatedViewportHeight / 2 > Playfield.Height)
             {
                 return false;
             }
-            if (currentCenter_.Y - anticipatedViewportHeight / 2 < 0)
+            if (center.Y - anticipatedViewportHeight / 2 < 0)
             {
                 return false;
             }

@@ -61,9 +61,9 @@ namespace AlroZa.ScreenComponents
         {
             // True when no member of Team.Zombies is left. A wave counts as cleared only if
             // spawning has also finished, so an empty field between spawns does not end it.
-            bool enemiesLeft = CollisionDetection.CountTeamMembers(Playfield.CreatureManager.Creatures, Team.Zombies) == 0;
+            bool noEnemiesLeft = CollisionDetection.CountTeamMembers(Playfield.CreatureManager.Creatures, Team.Zombies) == 0;
 
-            if (enemiesLeft && WaveController.FinishedSpawning)
+            if (noEnemiesLeft && WaveController.FinishedSpawning)
             {
                 return true;
             }
@@ -160,9 +160,9 @@ namespace AlroZa.ScreenComponents
             // The wave label and timer appear only once a wave has started.
             if (waveController_.ControllingWave != null)
             {
-                string t2 = TimeSpanToString(waveController_.TimePassed);
+                string timeText = TimeSpanToString(waveController_.TimePassed);
                 DrawCenteredText(font_, "Wave #" + (currentWave_ + 1).ToString(), new Vector2(640, 95), Color.White, Color.Black);
-                DrawCenteredText(font_, t2, new Vector2(640, 120), Color.White, Color.Black);
+                DrawCenteredText(font_, timeText, new Vector2(640, 120), Color.White, Color.Black);
 
                 if (bonusAlpha_ > 0)
                 {
@@ -197,7 +197,7 @@ namespace AlroZa.ScreenComponents
             switch (mode_)
             {
                 case Mode.Initializing:
-                    pauseTime_ = new TimeSpan(0, 0, 0, 0, 3000);
+                    pauseTime_ = new TimeSpan(0, 0, 0, 0, Constants.PauseBetweenWaves);
                     mode_ = Mode.Pausing;
                     break;
 
@@ -237,7 +237,7 @@ namespace AlroZa.ScreenComponents
                     // the run ends.
                     if (currentWave_ >= 0 && (currentWave_ + 1) < this.WavePattern.Waves.Count)
                     {
-                        pauseTime_ = new TimeSpan(0, 0, 0, 0, 3000);
+                        pauseTime_ = new TimeSpan(0, 0, 0, 0, Constants.PauseBetweenWaves);
                         mode_ = Mode.Pausing;
                     }
                     else
@@ -353,7 +353,7 @@ namespace AlroZa.ScreenComponents
             CheckForSackGoblins();
 
             waveAlpha_ = 1.0f;
-            waveBlendTime_ = TimeSpan.FromMilliseconds(3500);
+            waveBlendTime_ = TimeSpan.FromMilliseconds(Constants.WaveCaptionTime);
 
             // The playfield receives the one-based wave number.
             Playfield.WaveStarted(currentWave_+1);

@@ -110,8 +110,8 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 		//Draws all the elements of the ground(grounds, overgrows, decos) to one texture for further use
 		private void DrawPlayfieldGround()
 		{
-			// Tile size in pixels. It must match the 80 used when the tile grid is built.
-			int n = 80;
+			// Tile size in pixels. It must match the size used when the tile grid is built.
+			int tileSize = Constants.GroundTileSize;
 			Rectangle srcRect, destRect;
 
 			this.Parent.ScreenManager.GraphicsDevice.SetRenderTarget(this.groundRenderTarget_);
@@ -120,18 +120,18 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 			spriteBatch.Begin();
 
 			// Grounds and overgrows
-			for (int x = 0; x < Playfield.Width / n; x++)
+			for (int x = 0; x < Playfield.Width / tileSize; x++)
 			{
-				for (int y = 0; y < Playfield.Height / n; y++)
+				for (int y = 0; y < Playfield.Height / tileSize; y++)
 				{
-					srcRect = GetRectangleInSpritesheet(this.groundTexture_, n, n, this.groundTiles_[x][y].GroundId, 1);
-					destRect = new Rectangle(x * n, y * n, n, n);
+					srcRect = GetRectangleInSpritesheet(this.groundTexture_, tileSize, tileSize, this.groundTiles_[x][y].GroundId, 1);
+					destRect = new Rectangle(x * tileSize, y * tileSize, tileSize, tileSize);
 					spriteBatch.Draw(this.groundTexture_, destRect, srcRect, Color.White);
 
 					// Overgrow abfragen
 					if (this.groundTiles_[x][y].OvergrowId != 0)
 					{
-						srcRect = GetRectangleInSpritesheet(this.overgrowTexture_, n, n, this.groundTiles_[x][y].OvergrowId, 1);
+						srcRect = GetRectangleInSpritesheet(this.overgrowTexture_, tileSize, tileSize, this.groundTiles_[x][y].OvergrowId, 1);
 						spriteBatch.Draw(this.overgrowTexture_, destRect, srcRect, Color.White);
 					}
 				}
@@ -141,8 +141,8 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 			foreach (DecoLocation decoLocation in this.decoLocations_)
 			{
 				// Decos are drawn after every tile, so they lie on top of grounds and overgrows.
-				srcRect = GetRectangleInSpritesheet(this.decoTexture_, n, n, decoLocation.DecoIndex, 1);
-				destRect = new Rectangle(decoLocation.Position.X * n, decoLocation.Position.Y * n, n, n);
+				srcRect = GetRectangleInSpritesheet(this.decoTexture_, tileSize, tileSize, decoLocation.DecoIndex, 1);
+				destRect = new Rectangle(decoLocation.Position.X * tileSize, decoLocation.Position.Y * tileSize, tileSize, tileSize);
 				spriteBatch.Draw(this.decoTexture_, destRect, srcRect, Color.White);
 			}
 
@@ -161,11 +161,11 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 		{
 			//Reset list of ground tiles and fill the whole playfield with grass tiles
 			this.groundTiles_ = new List<List<Tile>>();
-			for (int i = 0; i < Playfield.Width / 80; i++)
+			for (int i = 0; i < Playfield.Width / Constants.GroundTileSize; i++)
 			{
 				this.groundTiles_.Add(new List<Tile>());
 
-				for (int j = 0; j < Playfield.Height / 80; j++)
+				for (int j = 0; j < Playfield.Height / Constants.GroundTileSize; j++)
 				{
 					// Glob erzeugen
 					Tile tile = new Tile();
@@ -179,9 +179,9 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 			}
 
 			// Now add different groundtypes
-			int type = BpRandom.GetRandomInteger(4, 7);
+			int patchCount = BpRandom.GetRandomInteger(4, 7);
 			// Number of patches of the second ground type seeded on the grass.
-			for (int i = 0; i < type; i++)
+			for (int i = 0; i < patchCount; i++)
 			{
 				int x, y;
 
@@ -190,8 +190,8 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 				{
 					// Retries random tiles until one is still grass, so a patch never starts
 					// inside an earlier one.
-					x = BpRandom.GetRandomInteger(0, Playfield.Width / 80 - 1);
-					y = BpRandom.GetRandomInteger(0, Playfield.Height / 80 - 1);
+					x = BpRandom.GetRandomInteger(0, Playfield.Width / Constants.GroundTileSize - 1);
+					y = BpRandom.GetRandomInteger(0, Playfield.Height / Constants.GroundTileSize - 1);
 				} while (this.groundTiles_[x][y].GroundId % 5 != 1);
 
 				//Determine groundtype
@@ -206,7 +206,7 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 		private void GrowGround(int x, int y, float growthChance, float chanceDiminisher, int groundId)
 		{
 			// Länge bestimmen, wenn außerhalb -> fertig
-			if (x < 0 || x >= Playfield.Width / 80 || y < 0 || y >= Playfield.Height / 80)
+			if (x < 0 || x >= Playfield.Width / Constants.GroundTileSize || y < 0 || y >= Playfield.Height / Constants.GroundTileSize)
 				return;
 
 			// Schon belegt
@@ -259,7 +259,7 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 		private void CreateOvergrow()
 		{
 			// compute number of the first overgrow-sprite
-			int decoOffset = (int)this.Location * 15;
+			int overgrowOffset = (int)this.Location * 15;
 
 			//Iterate on existent tiles
 			for (int i = 0; i < this.groundTiles_.Count; i++)
@@ -304,7 +304,7 @@ namespace AlroZa.ScreenComponents.PlayfieldDrawing
 						int overgrow = GetSpriteIdFromNeighborhoodSum(sum);
 						// Each scenario owns 15 overgrow sprites, so scenario 2 with overgrow 4
 						// gives sprite 34.
-						int spriteId = overgrow + decoOffset;
+						int spriteId = overgrow + overgrowOffset;
 
 						// A sum of 0 gets no overgrow, and neither does a mask missing from the
 						// table, such as only diagonal neighbours.
