@@ -130,14 +130,14 @@ namespace AlroZa.Screens
             {
                 int id = availableCreatures_[selectedIndex_].Id;
 
-                Creature person = Playfield.CreatureManager.CreateCreature(id,
+                Creature creature = Playfield.CreatureManager.CreateCreature(id,
                     Team.Zombies, 1, 1.0f, 1.0f, Playfield.GetRandomPosition(location_));
 
                 // Stops at the first failed creation, so fewer than amount_ creatures may appear.
-                if (person == null)
+                if (creature == null)
                     break;
 
-                person.SetTargets(Playfield.CreatureManager.TeamMembers[Team.Heroes]);
+                creature.SetTargets(Playfield.CreatureManager.TeamMembers[Team.Heroes]);
             }
         }
 

@@ -47,7 +47,7 @@ namespace AlroZa.Screens
 			smallFont_ = ContentManager.Load<SpriteFont>("Fonts/nightshade15");
 			backFont_ = ContentManager.Load<SpriteFont>("Fonts/nightshade18");
 			font_ = ContentManager.Load<SpriteFont>("Fonts/nightshade22");
-			panel_ = TextureGenerator.CreateBorderedPanelTexture(ScreenManager.GraphicsDevice, 800, 550, Constants.PanelColor, Color.Khaki, Color.Khaki, 10);
+			panel_ = TextureGenerator.CreateBorderedPanelTexture(ScreenManager.GraphicsDevice, 800, 550, Constants.PanelColor, Color.Khaki, Color.Khaki, Constants.PanelFrameSize);
 			
 			buttonB_ = ContentManager.Load<Texture2D>("Graphics/Buttons/xboxControllerButtonB");
 			arrow_ = ContentManager.Load<Texture2D>("Graphics/Screens/arrow");

@@ -229,8 +229,6 @@ namespace AlroZa.Screens
             // These are static fields shared by every GameObject and Special. They are repointed
             // to this session's collections on each setup.
             GameObject.CreaturesAround = Playfield.CreatureManager.Creatures;
-            GameObject.CreaturesAround = Playfield.CreatureManager.Creatures;
-            GameObject.CreaturesAround = Playfield.CreatureManager.Creatures;
             GameObject.TeamMembers = Playfield.CreatureManager.TeamMembers;
 
             Creatures.Specials.Special.CreaturesAround = Playfield.CreatureManager.Creatures;
@@ -378,7 +376,7 @@ namespace AlroZa.Screens
             // other screen covers or has focus.
             bool keyboardIsControlling = false;
             // There are four player slots; an empty slot is null.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.MaxPlayers; i++)
             {
                 if (PlayerState.Players[i] != null && 
                     PlayerState.Players[i].IsUsingKeyboard &&
@@ -442,7 +440,7 @@ namespace AlroZa.Screens
             if (input == null)
                 throw new ArgumentNullException("input");
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.MaxPlayers; i++)
             {
                 if (PlayerState.Players[i] != null)
                 {
@@ -566,7 +564,7 @@ namespace AlroZa.Screens
             combinedShader_.CurrentTechnique = combinedShader_.Techniques[0];
             
             combinedShader_.CurrentTechnique.Passes[0].Apply();
-            combinedShader_.Parameters["ambientLight"].SetValue(0.25f);
+            combinedShader_.Parameters["ambientLight"].SetValue(Constants.AmbientLightIntensity);
             // Screen and texture sizes are both the playfield size, because colorMap and lightMap
             // are both playfield-sized.
             combinedShader_.Parameters["screenWidth"].SetValue(Playfield.Width);

@@ -96,7 +96,7 @@ namespace AlroZa.Screens
             // The ingame panel is 50 px taller to make room for the Close / Don't show again row.
             if (mode_ == Mode.IngameAuto || mode_ == Mode.IngamePause) panelHeight += 50;
             panel_ = TextureGenerator.CreateBorderedPanelTexture(ScreenManager.GraphicsDevice,
-                950, panelHeight, Constants.PanelColor, Color.Khaki, Color.Khaki, 10);
+                950, panelHeight, Constants.PanelColor, Color.Khaki, Color.Khaki, Constants.PanelFrameSize);
             arrow_ = ContentManager.Load<Texture2D>("Graphics/Screens/arrow");
             buttonB_ = ContentManager.Load<Texture2D>("Graphics/Buttons/xboxControllerButtonB");
             buttonX_ = ContentManager.Load<Texture2D>("Graphics/Buttons/xboxControllerButtonX");
@@ -284,21 +284,21 @@ namespace AlroZa.Screens
 
         private void DrawArrows(SpriteBatch spriteBatch, GameTime gameTime)
         {
-            float arrowRightAlpha = 0.5f;
+            float arrowRightScale = 0.5f;
             if (arrowBlink_)
             {
                 // Sawtooth between 0.5 and 1.0 repeating every 0.25 s: t*40 % 10 gives 0..10, and
                 // dividing by 20 gives 0..0.5. The value is passed as the scale argument of Draw,
                 // so the arrow pulses in size.
-                arrowRightAlpha = 
+                arrowRightScale = 
                     0.5f + ((float)gameTime.TotalGameTime.TotalSeconds * 40 % 10) / 20;
             }
 
             // Arrows sit 72 px below the panel top and 65 px inside its edges. The origin (50,50)
             // centres the 100x100 source, so rotating by PI mirrors it into the left arrow.
-            int heightDiff = (int)panelTopLeft_.Y + 72;
-            Vector2 posLeft = new Vector2(640 - panel_.Width / 2 + 65, heightDiff);
-            Vector2 posRight = new Vector2(640 + panel_.Width / 2 - 65, heightDiff);
+            int arrowY = (int)panelTopLeft_.Y + 72;
+            Vector2 posLeft = new Vector2(640 - panel_.Width / 2 + 65, arrowY);
+            Vector2 posRight = new Vector2(640 + panel_.Width / 2 - 65, arrowY);
             Vector2 origin = new Vector2(50, 50);
             Rectangle rect = new Rectangle(0, 0, 100, 100);
 
@@ -310,7 +310,7 @@ namespace AlroZa.Screens
             if (currentView_ < View.PowerUpHelp4)
             {
                 spriteBatch.Draw(arrow_, posRight, rect, Color.White,
-                    0f, origin, arrowRightAlpha, SpriteEffects.None, 0f);
+                    0f, origin, arrowRightScale, SpriteEffects.None, 0f);
             }
         }
 

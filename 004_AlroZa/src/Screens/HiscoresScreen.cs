@@ -53,7 +53,7 @@ namespace AlroZa.Screens
             backFont_ = ContentManager.Load<SpriteFont>(@"Fonts/nightshade18");
             font_ = ContentManager.Load<SpriteFont>(@"Fonts/nightshade22");
             smallFont_ = ContentManager.Load<SpriteFont>(@"Fonts/nightshade15");
-            panel_ = TextureGenerator.CreateBorderedPanelTexture(ScreenManager.GraphicsDevice, 900, 560, Constants.PanelColor, Color.Khaki, Color.Khaki, 10);
+            panel_ = TextureGenerator.CreateBorderedPanelTexture(ScreenManager.GraphicsDevice, 900, 560, Constants.PanelColor, Color.Khaki, Color.Khaki, Constants.PanelFrameSize);
             arrow_ = ContentManager.Load<Texture2D>(@"Graphics/Screens/arrow");
             buttonB_ = ContentManager.Load<Texture2D>(@"Graphics/Buttons/xboxControllerButtonB");
 
@@ -113,7 +113,7 @@ namespace AlroZa.Screens
                 // Characters the font cannot render are removed before the name is cut to 20
                 // characters. A name left empty gets a fixed placeholder.
                 string score = current.Score.ToString(), playerName = TextDrawing.RemoveIncompatibleChars(font_, current.PlayerName, true);
-                playerName = playerName.Substring(0, Math.Min(playerName.Length, 20));
+                playerName = playerName.Substring(0, Math.Min(playerName.Length, Constants.MaxPlayerNameLength));
                 if (playerName == string.Empty) playerName = "The Unpronounceable";
                 string waveString = "Wave #" + current.Wave;
                 Color tempColor = GetClassColor(current.ClassName);
@@ -125,13 +125,13 @@ namespace AlroZa.Screens
             }
         }
         /// <summary>
-        /// Gets the color of the class name with the specified p.
+        /// Gets the color of the specified class name.
         /// </summary>
-        private Color GetClassColor(string p)
+        private Color GetClassColor(string className)
         {
             // Matching is case-sensitive on the stored class name, and any other value is drawn
             // white.
-            switch (p)
+            switch (className)
             {
                 case "Gunner":
                     return Color.Yellow;
@@ -149,11 +149,10 @@ namespace AlroZa.Screens
         /// </summary>
         private void DrawBackButton(SpriteBatch spriteBatch)
         {
-            // verticalBack is used as the x coordinate and horizontalBack as the y coordinate.
-            int verticalBack = background_.Width - 130, horizontalBack = background_.Height - 55;
+            int backX = background_.Width - 130, backY = background_.Height - 55;
 
-            spriteBatch.Draw(buttonB_, new Vector2(verticalBack, horizontalBack), null, Color.White, 0, Vector2.Zero, 0.4f, SpriteEffects.None, 1);
-            spriteBatch.DrawString(backFont_, "Back", new Vector2(verticalBack + 40, horizontalBack + 2), Color.White);
+            spriteBatch.Draw(buttonB_, new Vector2(backX, backY), null, Color.White, 0, Vector2.Zero, 0.4f, SpriteEffects.None, 1);
+            spriteBatch.DrawString(backFont_, "Back", new Vector2(backX + 40, backY + 2), Color.White);
         }
         public override void HandleInput(InputState input)
         {
@@ -240,9 +239,9 @@ namespace AlroZa.Screens
         private void DrawArrows(SpriteBatch spriteBatch)
         {
             // The 57 keeps the arrows level with the title drawn at 60.
-            int horizontal = (int)panelTopLeft_.Y + 57;
-            Vector2 leftArrowLocation = new Vector2(Constants.ViewportWidth / 2 - panel_.Width / 2 + 100, horizontal);
-            Vector2 rightArrowLocation = new Vector2(Constants.ViewportWidth / 2 + panel_.Width / 2 - 100, horizontal);
+            int arrowY = (int)panelTopLeft_.Y + 57;
+            Vector2 leftArrowLocation = new Vector2(Constants.ViewportWidth / 2 - panel_.Width / 2 + 100, arrowY);
+            Vector2 rightArrowLocation = new Vector2(Constants.ViewportWidth / 2 + panel_.Width / 2 - 100, arrowY);
             // The origin is the centre of the 100x100 frame, so at scale 0.5 each arrow covers
             // 50x50 around its location. The left arrow is the same image turned by pi.
             Vector2 origin = new Vector2(50, 50);

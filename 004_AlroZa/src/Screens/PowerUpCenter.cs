@@ -88,7 +88,7 @@ namespace AlroZa.Screens
 
             // Rows start 60 px below the title and are 25 px apart. With screenTop_ = 175, the
             // third row (i = 2) is at 175 + 60 + 50 = 285.
-            int x_top = screenTop_ + 60;
+            int rowY = screenTop_ + 60;
             int verticalSpacer = 25;
             Color col = Color.White;
 
@@ -104,9 +104,9 @@ namespace AlroZa.Screens
                     col = Color.White;
                 }
 
-                TextDrawing.DrawCenteredText(spriteBatch, font_, name, new Vector2(640f, x_top), col, Color.Black);
+                TextDrawing.DrawCenteredText(spriteBatch, font_, name, new Vector2(640f, rowY), col, Color.Black);
 
-                x_top = x_top + verticalSpacer;
+                rowY = rowY + verticalSpacer;
             }
         }
 

@@ -213,7 +213,7 @@ namespace AlroZa.Screens
 
             // Rows start 45 below the title and sit 24 apart. With titleTop_ 150, row 0 is at y
             // 195 and row 7 is at y 363.
-            int titleTop = titleTop_ + 45;
+            int rowsTop = titleTop_ + 45;
             int space = 24;
 
             Color color = Color.White;
@@ -228,38 +228,38 @@ namespace AlroZa.Screens
             {
                 case 0: //Timepoint:
                     output = "Timepoint: " + subWaveClone_.TimePoint.ToString();
-                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, titleTop + index * space), color, Color.Black, false);
+                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, rowsTop + index * space), color, Color.Black, false);
                     break;
                 case 1: //Creature
                     // The name comes from the pool entry at creatureIndex_, which CreatureChanged
                     // also copied into the clone.
                     name = availableCreatures_[creatureIndex_].Name;
                     output = "Creature: " + name;
-                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, titleTop + index * space), color, Color.Black, false);
+                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, rowsTop + index * space), color, Color.Black, false);
                     break;
                 case 2: //Level
                     output = "Level: " + subWaveClone_.CreatureLevel.ToString();
-                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, titleTop + index * space), color, Color.Black, false);
+                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, rowsTop + index * space), color, Color.Black, false);
                     break;
                 case 3: //Amount
                     output = "Amount: " + subWaveClone_.Amount.ToString();
-                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, titleTop + index * space), color, Color.Black, false);
+                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, rowsTop + index * space), color, Color.Black, false);
                     break;
                 case 4: //Location
                     output = "Location: " + subWaveClone_.SpawnLocation.ToString();
-                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, titleTop + index * space), color, Color.Black, false);
+                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, rowsTop + index * space), color, Color.Black, false);
                     break;
                 case 5: //Interval
                     output = "Interval: " + subWaveClone_.Interval.ToString();
-                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, titleTop + index * space), color, Color.Black, false);
+                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, rowsTop + index * space), color, Color.Black, false);
                     break;
                 case 6: //Repetitions
                     output = "Repetitions: " + subWaveClone_.Repetitions.ToString();
-                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, titleTop + index * space), color, Color.Black, false);
+                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, rowsTop + index * space), color, Color.Black, false);
                     break;
                 case 7: //PlayerMultiplicationMode
                     output = "Mult. Mode: " + subWaveClone_.PlayerMultiplicationMode.ToString();
-                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, titleTop + index * space), color, Color.Black, false);
+                    spriteBatch.DrawCenteredText(font_, output, new Vector2(640, rowsTop + index * space), color, Color.Black, false);
                     break;
                 default:
                     break;

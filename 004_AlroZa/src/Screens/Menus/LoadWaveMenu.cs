@@ -40,19 +40,19 @@ namespace AlroZa.Screens.Menus
 
             WavePattern pattern;
 
-            char character = (char)entry.Id;
+            char patternToken = (char)entry.Id;
             // Any failure while loading the slot falls back to an empty pattern, so the wave menu
             // still opens.
             try
             {
-                pattern = Savegame.LoadWavePattern(character);   
+                pattern = Savegame.LoadWavePattern(patternToken);   
             }
             catch
             {                
                 pattern = new WavePattern();
             }
 
-            waveSelectMenu_ = new WaveSelectMenu(pattern, character);
+            waveSelectMenu_ = new WaveSelectMenu(pattern, patternToken);
             waveSelectMenu_.TitlePosition = new Vector2(640f, 125f);
             waveSelectMenu_.FirstEntryPosition = new Vector2(640f, 175f);
             ScreenManager.AddScreen(waveSelectMenu_, e.PlayerIndex);

@@ -41,7 +41,7 @@ namespace AlroZa.Screens.Menus
 
             // Create menu entries
             FancyMenuEntry playGameMenuEntry = new FancyMenuEntry(this, "Play Game");
-            FancyMenuEntry viewHiscoreMenuMenuEntry = new FancyMenuEntry(this, "View Hiscores");
+            FancyMenuEntry viewHiscoreMenuEntry = new FancyMenuEntry(this, "View Hiscores");
             FancyMenuEntry moreMenuEntry = new FancyMenuEntry(this, "More");
             FancyMenuEntry purchaseGameMenuEntry = new FancyMenuEntry(this, "Purchase Full Version");
             FancyMenuEntry debuggingMenuEntry = new FancyMenuEntry(this, "Debugging");
@@ -49,7 +49,7 @@ namespace AlroZa.Screens.Menus
 
             // trigger event handlers
             playGameMenuEntry.Selected += PlayGameMenuEntrySelected;
-            viewHiscoreMenuMenuEntry.Selected += ViewHiscoreMenuEntrySelected;
+            viewHiscoreMenuEntry.Selected += ViewHiscoreMenuEntrySelected;
             moreMenuEntry.Selected += MoreMenuEntrySelected;
             purchaseGameMenuEntry.Selected += PurchaseGameMenuEntrySelected;
             debuggingMenuEntry.Selected += DebuggingMenuEntrySelected;
@@ -57,7 +57,7 @@ namespace AlroZa.Screens.Menus
             
             // Add entries to the menu.
             MenuEntries.Add(playGameMenuEntry);
-            MenuEntries.Add(viewHiscoreMenuMenuEntry);
+            MenuEntries.Add(viewHiscoreMenuEntry);
             MenuEntries.Add(moreMenuEntry);
             // The purchase entry appears only in trial mode. Entries are shown in the order they
             // are added.

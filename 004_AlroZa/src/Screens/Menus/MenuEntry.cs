@@ -110,7 +110,7 @@ namespace AlroZa.Screens.Menus
         public virtual void Draw(bool isSelected, GameTime gameTime)
         {
             Color color = isSelected ? Parent.SelectedMenuEntryColor : Parent.MenuEntryColor;
-            Color color2 = Color.Black;
+            Color outlineColor = Color.Black;
 
 
             var screenManager = Parent.ScreenManager;
@@ -123,13 +123,13 @@ namespace AlroZa.Screens.Menus
             var origin = new Vector2(0, font.LineSpacing / 2);
 
             // Four black copies offset one pixel diagonally form the outline.
-            spriteBatch.DrawString(font, text_, new Vector2(position_.X - 1, position_.Y + 1), color2, 0,
+            spriteBatch.DrawString(font, text_, new Vector2(position_.X - 1, position_.Y + 1), outlineColor, 0,
                                    origin, 1, SpriteEffects.None, 0);
-            spriteBatch.DrawString(font, text_, new Vector2(position_.X - 1, position_.Y - 1), color2, 0,
+            spriteBatch.DrawString(font, text_, new Vector2(position_.X - 1, position_.Y - 1), outlineColor, 0,
                                    origin, 1, SpriteEffects.None, 0);
-            spriteBatch.DrawString(font, text_, new Vector2(position_.X + 1, position_.Y + 1), color2, 0,
+            spriteBatch.DrawString(font, text_, new Vector2(position_.X + 1, position_.Y + 1), outlineColor, 0,
                                    origin, 1, SpriteEffects.None, 0);
-            spriteBatch.DrawString(font, text_, new Vector2(position_.X + 1, position_.Y - 1), color2, 0,
+            spriteBatch.DrawString(font, text_, new Vector2(position_.X + 1, position_.Y - 1), outlineColor, 0,
                                    origin, 1, SpriteEffects.None, 0);
             // The colored text comes last, so it sits on top of the outline.
             spriteBatch.DrawString(font, text_, position_, color, 0,

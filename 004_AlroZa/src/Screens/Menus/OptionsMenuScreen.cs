@@ -19,25 +19,25 @@ namespace AlroZa.Screens.Menus
             this.TitleColor = Constants.MenuTitleColor;
 
             // Create our menu entries.
-            musicMenuEntry_ = new FancyMenuEntry(this, string.Empty);
-            sfxVolumeMenuEntry_ = new FancyMenuEntry(this, string.Empty);
+            sfxMenuEntry_ = new FancyMenuEntry(this, string.Empty);
+            musicVolumeMenuEntry_ = new FancyMenuEntry(this, string.Empty);
             autoShowHelpMenuEntry_ = new FancyMenuEntry(this, string.Empty);
             titleSafeMenuEntry_ = new FancyMenuEntry(this, string.Empty);
             fullScreenMenuEntry_ = new FancyMenuEntry(this, string.Empty);
            
 
             // Hook up menu event handlers.
-            musicMenuEntry_.Selected += SfxSettingMenuEntrySelected;
-            sfxVolumeMenuEntry_.Selected += MusicMenuEntrySelected;
-            sfxVolumeMenuEntry_.KeyLeft += MusicVolumeDownSelected;
-            sfxVolumeMenuEntry_.KeyRight += MusicVolumeUpSelected;
+            sfxMenuEntry_.Selected += SfxSettingMenuEntrySelected;
+            musicVolumeMenuEntry_.Selected += MusicMenuEntrySelected;
+            musicVolumeMenuEntry_.KeyLeft += MusicVolumeDownSelected;
+            musicVolumeMenuEntry_.KeyRight += MusicVolumeUpSelected;
             autoShowHelpMenuEntry_.Selected += AutoShowHelpMenuEntrySelected;
             titleSafeMenuEntry_.Selected += TitleSafeMenuEntrySelected;
             fullScreenMenuEntry_.Selected += FullScreenMenuEntrySelected;
 
             // Add entries to the menu.
-            MenuEntries.Add(musicMenuEntry_);
-            MenuEntries.Add(sfxVolumeMenuEntry_);
+            MenuEntries.Add(sfxMenuEntry_);
+            MenuEntries.Add(musicVolumeMenuEntry_);
             MenuEntries.Add(autoShowHelpMenuEntry_);
             MenuEntries.Add(fullScreenMenuEntry_);
            
@@ -99,8 +99,8 @@ namespace AlroZa.Screens.Menus
 
         void SetMenuEntryText()
         {
-            sfxVolumeMenuEntry_.Text = "Music Volume: " + musicVolume_;
-            musicMenuEntry_.Text = "SFX: " + (sfxSetting_ ? "on" : "off");
+            musicVolumeMenuEntry_.Text = "Music Volume: " + musicVolume_;
+            sfxMenuEntry_.Text = "SFX: " + (sfxSetting_ ? "on" : "off");
             autoShowHelpMenuEntry_.Text = "Auto-Show Help: " + (GameSettings.ShowIngameHelp ? "on" : "off");
             titleSafeMenuEntry_.Text = "Title-Safe HUD: " + (GameSettings.TitleSafeHUD ? "on" : "off");
             fullScreenMenuEntry_.Text = "Fullscreen: " + (GameSettings.FullScreen ? "on" : "off");
@@ -169,8 +169,8 @@ namespace AlroZa.Screens.Menus
 
         public static ISoundMaster Sound;
         public static GameSettings GameSettings;
-        FancyMenuEntry musicMenuEntry_;
-        FancyMenuEntry sfxVolumeMenuEntry_;
+        FancyMenuEntry sfxMenuEntry_;
+        FancyMenuEntry musicVolumeMenuEntry_;
         FancyMenuEntry autoShowHelpMenuEntry_;
         FancyMenuEntry titleSafeMenuEntry_;
         FancyMenuEntry fullScreenMenuEntry_;

@@ -104,7 +104,7 @@ namespace AlroZa.Screens.Menus
             // All four player slots are checked and empty slots are skipped. A power-up screen
             // opens for each slot whose pad matches the selecting player, but it is registered
             // under ControllingPlayer.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Constants.MaxPlayers; i++)
             {
                 if (PlayerState.Players[i] != null && PlayerState.Players[i].XboxPlayerIndex == e.PlayerIndex)
                 {

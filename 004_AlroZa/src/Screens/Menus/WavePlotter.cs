@@ -329,9 +329,9 @@ namespace AlroZa.Screens.Menus
             // The button row sits 60 px above the bottom of the panel, at Y 600.
             int rowY = 360 + backgroundPanel_.Height / 2 - 60;
             int textY = rowY + 8;
-            spriteBatch.Draw(buttonY_, new Vector2(640 - backgroundPanel_.Width / 2 + 30, rowY), null, Color.White, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 1);
+            spriteBatch.Draw(buttonY_, new Vector2(640 - backgroundPanel_.Width / 2 + 30, rowY), null, Color.White, 0, Vector2.Zero, Constants.ButtonScaling, SpriteEffects.None, 1);
             spriteBatch.DrawString(font_, "Key on/off", new Vector2(640 - backgroundPanel_.Width / 2 + 80, textY), Color.White);
-            spriteBatch.Draw(cancelButton_, new Vector2(640 + backgroundPanel_.Width / 2 - 128, rowY), null, Color.White, 0, Vector2.Zero, 0.5f, SpriteEffects.None, 1);
+            spriteBatch.Draw(cancelButton_, new Vector2(640 + backgroundPanel_.Width / 2 - 128, rowY), null, Color.White, 0, Vector2.Zero, Constants.ButtonScaling, SpriteEffects.None, 1);
             spriteBatch.DrawString(font_, "Back", new Vector2(640 + backgroundPanel_.Width / 2 - 78, textY), Color.White);
         }
 

@@ -212,7 +212,7 @@ namespace AlroZa.Screens.Menus
                           new Vector2(450, buttonStartY),
                            null,
                           Color.White,0.0f,Vector2.Zero,
-                          0.5f,
+                          Constants.ButtonScaling,
                           SpriteEffects.None,
                          1.0f);
             spriteBatch.DrawString(MenuEntryFont, "Delete"                  ,
@@ -224,7 +224,7 @@ namespace AlroZa.Screens.Menus
                           new Vector2(600, buttonStartY),
                            null,
                           Color.White, 0.0f, Vector2.Zero,
-                          0.5f,
+                          Constants.ButtonScaling,
                           SpriteEffects.None,
                          1.0f);
             spriteBatch.DrawString(MenuEntryFont, "Start From Selected"    ,
