@@ -113,7 +113,7 @@ namespace AlroZa
 
             screenManager_.SetStandardFont("Fonts/nightshade22");
 
-            Texture2D t = Content.Load<Texture2D>("Graphics/Screens/localLobbyBackground");
+            Content.Load<Texture2D>("Graphics/Screens/localLobbyBackground");
 
             InitializeParticleMultiSystem();
         }
@@ -303,7 +303,7 @@ namespace AlroZa
             GameState.GameSettings.MusicVolume = 0.5f;
             GameState.GameSettings.ShowIngameHelp = true;
             GameState.GameSettings.SfxVolume = 1.0f;
-            GameState.GameSettings.Version = 1.1;
+            GameState.GameSettings.Version = Constants.GameVersion;
             GameState.GameSettings.TitleSafeHUD = true;
         }
 

@@ -31,7 +31,7 @@ namespace AlroZa
 
             // count the players
             int numberOfPlayers = 0;
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < Constants.MaxPlayers; ++i)
                 if (players[i] != null)
                     numberOfPlayers++;
 
@@ -46,7 +46,7 @@ namespace AlroZa
 
 
             // initialize character settings
-            for (int p = 0; p < 4; ++p)
+            for (int p = 0; p < Constants.MaxPlayers; ++p)
             {
                 // If the player exists
                 if (players[p] != null)

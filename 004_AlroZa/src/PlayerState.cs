@@ -13,7 +13,7 @@ namespace AlroZa
     /// </summary>
     static class PlayerState
     {
-        public static Player[] Players = new Player[4];
+        public static Player[] Players = new Player[Constants.MaxPlayers];
         public static bool MouseInUse;
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace AlroZa
             {
                 int count = 0;
                 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < Constants.MaxPlayers; i++)
                 {
                     if (Players[i] != null)
                         count++;
@@ -46,7 +46,7 @@ namespace AlroZa
             get
             {
                 List<Hero> heroes = new List<Hero>();
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < Constants.MaxPlayers; i++)
                 {
                     if (Players[i] != null && Players[i].ControllingHero != null)
                         heroes.Add(Players[i].ControllingHero);
@@ -180,12 +180,12 @@ namespace AlroZa
         /// <summary>
         /// The kill is credited to every living hero's score counter. Dead heroes get nothing.
         /// </summary>
-        public static void KillForAll(CreatureBase killedCreatured)
+        public static void KillForAll(CreatureBase killedCreature)
         {
             foreach (Hero player in ActiveHeroes)
             {
                 if (player.State != CreatureState.Dead)
-                    player.ScoreCounter.AddKill(killedCreatured);
+                    player.ScoreCounter.AddKill(killedCreature);
             }            
         }
     }

@@ -43,7 +43,7 @@ namespace AlroZa
         public static int TileWidth
         {
             // With the default size this is 2000 / 80 = 25, and TileHeight is 1440 / 80 = 18.
-            get { return Width / 80; }
+            get { return Width / Constants.GroundTileSize; }
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace AlroZa
         /// </summary>
         public static int TileHeight
         {
-            get { return Height / 80; }
+            get { return Height / Constants.GroundTileSize; }
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace AlroZa
                     posY = BpRandom.GetRandomInteger(margin, Height - margin);
                     break;
             }
-            return new Vector2(posX, posY); ;
+            return new Vector2(posX, posY);
         }
 
         public static Vector2 GetRandomPosition(PlayfieldLocation location)

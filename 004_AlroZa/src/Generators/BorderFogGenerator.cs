@@ -59,7 +59,7 @@ namespace AlroZa.Generators
             // The offset is a distance along the perimeter, walked bottom, right, top, left. With
             // Width 1000, Height 600, block size 100 and division 12, the offset is 1264. That
             // falls on the right border at y = 264.
-            float offsetMagnitude = (float)divisionNumber * Playfield.BorderBlockSize;
+            float offsetMagnitude = divisionNumber * Playfield.BorderBlockSize;
             offsetMagnitude += 64f;
             
             

@@ -21,7 +21,7 @@ namespace AlroZa.Generators
 
         private BattleGear battleGear_;
         private Creature source_;
-        private TimeSpan interval; 
+        private TimeSpan interval_; 
         private int counter_;
         private Vector2 center_;
 
@@ -44,14 +44,14 @@ namespace AlroZa.Generators
 
         void IGameObjectGenerator.Update(GameTime gameTime)
         {
-            // interval starts at zero, so the first ring goes off on the first update with
+            // interval_ starts at zero, so the first ring goes off on the first update with
             // positive elapsed time.
-            interval = interval - gameTime.ElapsedGameTime;
+            interval_ = interval_ - gameTime.ElapsedGameTime;
 
-            if (interval < TimeSpan.Zero)
+            if (interval_ < TimeSpan.Zero)
             {
                 PlaceExplosives();
-                interval = new TimeSpan(0, 0, 0, 0, intervalDuration_);
+                interval_ = new TimeSpan(0, 0, 0, 0, intervalDuration_);
 
                 // Checked after placing, so exactly passes_ rings go off. With 3 passes, the bomb
                 // removes itself after the third ring.
@@ -73,7 +73,7 @@ namespace AlroZa.Generators
             // angle zero. Angle zero points along +Y because Sin gives X and Cos gives Y.
             for (int i = 1; i <= amount; i++)
             {
-                float angle = (float)(MathHelper.TwoPi / amount) * i;
+                float angle = (MathHelper.TwoPi / amount) * i;
                 Vector2 direction = new Vector2((float)Math.Sin(angle), (float)Math.Cos(angle));
                 Vector2 position = center_ + direction * counter_ * 75.0f;
                 battleGear_.PlaceExplosive(position, source_, 250, 150, 1, false, 1);

@@ -22,7 +22,7 @@ namespace AlroZa.Generators
         /// Starts at TimeSpan.Zero, so the first Update that reports elapsed time places a bomb at
         /// once.
         /// </summary>
-        TimeSpan interval;
+        TimeSpan interval_;
         int bombCounter_;
 
         Vector2 center_;
@@ -52,11 +52,11 @@ namespace AlroZa.Generators
         /// <param name="gameTime"></param>
         void IGameObjectGenerator.Update(GameTime gameTime)
         {
-            interval -= gameTime.ElapsedGameTime;
-            if (interval < TimeSpan.Zero)
+            interval_ -= gameTime.ElapsedGameTime;
+            if (interval_ < TimeSpan.Zero)
             {
                 PlaceExplosive();
-                interval = new TimeSpan(0, 0, 0, 0, intervalDuration_);
+                interval_ = new TimeSpan(0, 0, 0, 0, intervalDuration_);
             }
 
             // Exact equality works because PlaceExplosive adds one per call and this check runs

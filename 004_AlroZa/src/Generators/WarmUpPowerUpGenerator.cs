@@ -24,7 +24,7 @@ namespace AlroZa.Generators
         Dictionary<int, List<int>>          wavePowerUpOccurences_ = new Dictionary<int,List<int>>();
         Dictionary<TimeSpan, int>           fixedPowerUpOccurences_ = new Dictionary<TimeSpan,int>();
         Dictionary<int, int>                waveBeginPowerUpOccurences_ = new Dictionary<int,int>();
-        int[]                               scorePowerUpIds = new[] {20, 21, 22};
+        int[]                               scorePowerUpIds_ = new[] {20, 21, 22};
         bool                                spawnScores_;
 
         public GenericGameObjectManager Manager {get; set;}
@@ -127,7 +127,7 @@ namespace AlroZa.Generators
                 
                 // Score IDs are dropped, not replaced, and the interval still resets, so that
                 // spawn slot is lost.
-                if(scorePowerUpIds.Contains(powerUp.Id) && ! spawnScores_) return;
+                if(scorePowerUpIds_.Contains(powerUp.Id) && ! spawnScores_) return;
                     
                 Manager.AddObject(powerUp, Playfield.GetRandomPosition(300, 300));
             }

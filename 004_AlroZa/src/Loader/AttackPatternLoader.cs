@@ -75,10 +75,10 @@ namespace AlroZa.Loader
             // ReadSubtree limits the Pattern search to the AttackPatterns element, so Pattern
             // elements elsewhere in the file are skipped.
             reader.ReadToFollowing("AttackPatterns");
-            ReadWeaponData(reader.ReadSubtree());
+            ReadAttackPatternData(reader.ReadSubtree());
         }
 
-        private static void ReadWeaponData(XmlReader reader)
+        private static void ReadAttackPatternData(XmlReader reader)
         {
             while (reader.ReadToFollowing("Pattern"))
             {

@@ -376,7 +376,7 @@ namespace AlroZa.Loader
             // The light starts at radius 0, with the intensity attribute as its maximum radius.
             ((ILightSource)powerUp).MaxRadius = Int32.Parse(reader.GetAttribute("intensity"));
             ((ILightSource)powerUp).Radius = 0;
-            powerUp.LifeTime = 10000;
+            powerUp.LifeTime = Constants.PowerUpLifeTime;
 
             //Sound
             if (reader.GetAttribute("sound") != null)

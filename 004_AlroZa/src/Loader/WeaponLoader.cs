@@ -26,8 +26,7 @@ namespace AlroZa.Loader
             {
                 if (w.Id == id)
                 {
-                    Weapon copy = new Weapon(w);
-                    return copy;
+                    return new Weapon(w);
                 }
             }
             return null;
@@ -64,8 +63,8 @@ namespace AlroZa.Loader
 
                 // Required attributes throw on parse when they are missing, because Parse rejects
                 // null.
-                int projectileId = int.Parse(reader.GetAttribute("damageSphere"));
-                w.DamageSphere = DamageSphereLoader.GetDamageSphere(projectileId);
+                int damageSphereId = int.Parse(reader.GetAttribute("damageSphere"));
+                w.DamageSphere = DamageSphereLoader.GetDamageSphere(damageSphereId);
                 w.BaseDamage = short.Parse(reader.GetAttribute("damage"));
                 w.DamageSphere.Damage = w.BaseDamage;
                 

@@ -27,21 +27,21 @@ namespace AlroZa.Misc
         /// </summary>
         public void Initialize()
         {
-            Hiscores key = new Hiscores();
-            key.Initialize("Classic Mode");
-            lists_.Add(key);
+            Hiscores hiscores = new Hiscores();
+            hiscores.Initialize("Classic Mode");
+            lists_.Add(hiscores);
 
-            key = new Hiscores();
-            key.Initialize("Classic Mode Co-op");
-            lists_.Add(key);
+            hiscores = new Hiscores();
+            hiscores.Initialize("Classic Mode Co-op");
+            lists_.Add(hiscores);
 
-            key = new Hiscores();
-            key.Initialize("Survival Mode");
-            lists_.Add(key);
+            hiscores = new Hiscores();
+            hiscores.Initialize("Survival Mode");
+            lists_.Add(hiscores);
 
-            key = new Hiscores();
-            key.Initialize("Survival Mode Co-op");
-            lists_.Add(key);
+            hiscores = new Hiscores();
+            hiscores.Initialize("Survival Mode Co-op");
+            lists_.Add(hiscores);
         }
 
         public Hiscores GetHiscoreList(string gameMode)
